@@ -8,7 +8,6 @@ using System.IO;
 using System.Security.Permissions;
 using System.ServiceProcess;
 using Microsoft.Win32;
-using Microsoft.TeamFoundation.Common;
 
 namespace InstallerTools
 {
