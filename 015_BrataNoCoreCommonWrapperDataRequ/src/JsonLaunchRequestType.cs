@@ -8,18 +8,20 @@ namespace BrataNo.Core.Common.Wrapper.DataRequest
     {
         Jukebox = 0,
 
-        Sccm = 1,
+        SccmLaunch = 1,
 
-        Local = 2,
+        LocalLaunch = 2,
        
-        LocalAppPath = 3,
+        LocalAppPathLaunch = 3,
 
-        LocalInstallerKey = 4,
+        LocalInstallerKeyLaunch = 4,
 
-        Protocol = 5,
+        ProtocolLaunch = 5,
 
-        ParallelsRdp = 6,
+        ParallelsRdpLaunch = 6,
 
-        Citrix = 7,    
+        CitrixLaunch = 7,
+
+        Unknown = 8,
     }
 }

@@ -12,6 +12,6 @@ namespace BrataNo.Core.Common.Wrapper.DataRequest
 
         Launch = 2,
 
-        RetrieveMessage = 3
+        RetrieveMessages = 3
     }
 }

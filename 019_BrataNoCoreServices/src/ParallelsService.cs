@@ -1,8 +1,5 @@
 using BrataNo.Core.Configuration;
 using BrataNo.Core.Logger;
-using BrataNo.Core.Progress;
-using BrataNo.Core.Services.Base;
-using BrataNo.Core.Services.Contract;
 using BrataNo.Core.Common.Wrapper;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using BrataNo.Core.CommonTypes.Com;
 using BrataNo.Core.Common.CommonTypes.Generic;
 using BrataNo.Core.Configuration;
 using Services.ComService;
-using BrataNo.Core.Services.Common;
 using BrataNo.Core.Common.RegistryAccess;
 using BrataNo.Core.Logger;
 using BrataNo.Core.Common.Wrapper.DataRequest;

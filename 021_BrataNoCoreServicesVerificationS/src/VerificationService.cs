@@ -3,7 +3,7 @@ using BrataNo.Core.Common.RegistryAccess;
 using BrataNo.Core.Common.Wrapper.DataRequest;
 using BrataNo.Core.Configuration;
 using BrataNo.Core.Logger;
-using BrataNo.Core.Utilities.MachineInfo;
+using Utilities.MachineInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

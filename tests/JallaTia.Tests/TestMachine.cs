@@ -32,7 +32,7 @@ namespace JallaTia.Tests
 
         private static string FindRoot()
         {
-            var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var dir = new DirectoryInfo(Path.GetDirectoryName(typeof(TestMachine).Assembly.Location));
             while (!Directory.Exists(Path.Combine(dir.FullName, "stubs", "bin")))
             {
                 dir = dir.Parent;

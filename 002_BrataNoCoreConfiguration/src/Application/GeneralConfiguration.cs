@@ -10,7 +10,7 @@ namespace BrataNo.Core.Configuration.Application
     public class GeneralConfiguration : Configurable
     {
         #region Constants
-        private const LogLevelType DEFAULT_LOG_LEVEL = LogLevelType.Info;
+        private const LogLevelType DEFAULT_LOG_LEVEL = LogLevelType.Information;
 
         /// <summary>
         /// The two relative paths below are kept separate from this base address.

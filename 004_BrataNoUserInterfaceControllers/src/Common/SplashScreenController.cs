@@ -14,7 +14,7 @@ namespace BrataNo.UserInterface.Controllers.Common
             typeof(SplashScreenController));
 
         public static readonly DependencyProperty SplashScreenStatusTextProperty =
-            DependencyProperty.Register("SplashScreenStatusTextEnabled", typeof(string),
+            DependencyProperty.Register("SplashScreenStatusText", typeof(string),
             typeof(SplashScreenController));
 
 

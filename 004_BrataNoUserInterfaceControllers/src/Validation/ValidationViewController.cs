@@ -1346,7 +1346,7 @@ namespace BrataNo.UserInterface.Controllers.Validation
         /// <param name="e">The generic event arguments.</param>
         private void OnVersioningDataAquired(object sender, Core.Common.CommonTypes.Versioning.VersioningDataAquiredEventArgs e)
         {
-            if (e.Status == Core.Common.CommonTypes.Versioning.VersioningDataAquiredStatus.VersioningRequestSuccessful)
+            if (e.Status == Core.Common.CommonTypes.Versioning.VersioningDataAquiredStatus.Success)
             {
                 this.Logger.LogInformation(this, "Saving versioning request in the session.");
                 this.Session.UpgradeResponse = e.VersioningData;
@@ -2216,7 +2216,7 @@ namespace BrataNo.UserInterface.Controllers.Validation
         /// Restart windows button text.
         /// </summary>
         public static readonly DependencyProperty RestartWindowsButtonTextProperty =
-            DependencyProperty.Register("RestartWindowsText", typeof(string), typeof(ValidationViewController));
+            DependencyProperty.Register("RestartWindowsButtonText", typeof(string), typeof(ValidationViewController));
 
         /// <summary>
         /// Update main state text.

@@ -2,8 +2,6 @@ using System;
 using System.ServiceModel;
 using BrataNo.Core.Common.Wrapper.Contract;
 using BrataNo.Core.Common.Wrapper.DataRequest;
-using BrataNo.Core.Common.Wrapper.DataRequest.Args;
-using BrataNo.Core.Common.Wrapper.Exceptions;
 using BrataNo.Core.Configuration;
 using BrataNo.Core.Logger;
 using System.Threading.Tasks;

@@ -415,7 +415,7 @@ namespace Utilities.Http
         /// Network exceptions from PostAsync still reach the caller, and every call site wraps this
         /// method in a try.
         /// </summary>
-        private async Task<ResponseWrapperClass<T>> SendRequestToHub<T>(object request, String url) where T : class
+        internal async Task<ResponseWrapperClass<T>> SendRequestToHub<T>(object request, String url) where T : class
         {
             using (var client = new HttpClient())
             {

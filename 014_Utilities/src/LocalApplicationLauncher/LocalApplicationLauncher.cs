@@ -130,7 +130,7 @@ namespace Utilities.LocalApplicationLauncher
                 processStartInfo.WorkingDirectory = workingDirectory;
             }
             Logger.LogInformation(this, "Starting process: " + processStartInfo.FileName + " with argumets: " + processStartInfo.Arguments + " and with working directory: " + processStartInfo.WorkingDirectory);
-            Process.Start(processStartInfo);
+            System.Diagnostics.Process.Start(processStartInfo);
         }
 
         private string FindUninstallKeyInstallLocation(string installKey)

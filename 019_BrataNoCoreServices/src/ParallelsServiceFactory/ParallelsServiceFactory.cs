@@ -1,6 +1,5 @@
 using BrataNo.Core.Configuration;
 using BrataNo.Core.Logger;
-using BrataNo.Core.Progress;
 using BrataNo.Core.Services.Factory;
 
 namespace BrataNo.Core.Services.ParallelsServiceFactory

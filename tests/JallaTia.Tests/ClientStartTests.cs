@@ -1,0 +1,64 @@
+using System.IO;
+using System.Xml.Linq;
+using BrataNo;
+using BrataNo.Core.CommonTypes.Logger;
+using BrataNo.Core.Configuration.Folders;
+using Xunit;
+
+namespace JallaTia.Tests
+{
+    /// <summary>C1: the context that the client's start builds.</summary>
+    public class ClientStartTests
+    {
+        [Fact]
+        public void C1_WritesDefaultFilesAndHoldsEveryService()
+        {
+            ClientMachine.Prepare();
+
+            var context = Program.CreateContext(new[] { "elmerixhub://request" });
+
+            Assert.True(File.Exists(ApplicationFolders.ConfigurationFilePath));
+            Assert.True(File.Exists(Path.Combine(ApplicationFolders.LanguageFolderPath, "English.xml")));
+            Assert.Equal(LogLevelType.Information, context.Session.ConfigurationBuilder.ApplicationConfiguration.GeneralConfiguration.LogLevel);
+            Assert.True(context.Session.AppStartedManually);
+            var services = context.Services;
+            Assert.Null(services.DataTransferService);
+            Assert.All(new object[] { services.DataRequestService, services.VerificationService, services.LauncherService,
+                services.ComService, services.SccmComService, services.VmwareService, services.ParallelsService, services.CitrixService },
+                Assert.NotNull);
+        }
+
+        [Fact]
+        public void C1_AppliesTheConfiguredLanguageAndLogLevel()
+        {
+            ClientMachine.Prepare();
+            Program.CreateContext(new string[0]);
+            var config = XDocument.Load(ApplicationFolders.ConfigurationFilePath);
+            config.Root.Element("LanguageConfiguration").Element("Language").Value = "German";
+            config.Root.Element("ApplicationConfiguration").Element("GeneralConfiguration").Element("LogLevel").Value = "Verbose";
+            config.Save(ApplicationFolders.ConfigurationFilePath);
+            var german = Path.Combine(ApplicationFolders.LanguageFolderPath, "German.xml");
+            var texts = XDocument.Load(Path.Combine(ApplicationFolders.LanguageFolderPath, "English.xml"));
+            texts.Root.Element("CloseButton").Value = "Schliessen";
+            texts.Save(german);
+
+            var context = Program.CreateContext(new string[0]);
+
+            Assert.Equal("Schliessen", context.Session.Language.CloseButton);
+            Assert.Equal(LogLevelType.Verbose, context.Session.ConfigurationBuilder.ApplicationConfiguration.GeneralConfiguration.LogLevel);
+            Assert.False(context.Session.AppStartedManually);
+        }
+
+        [Fact]
+        public void C1_ACorruptedConfigurationEndsTheStart()
+        {
+            ClientMachine.Prepare();
+            Directory.CreateDirectory(ApplicationFolders.ConfigurationFolderPath);
+            File.WriteAllText(ApplicationFolders.ConfigurationFilePath, "<ConfigurationBuilder><broken");
+
+            // Main returns 1 on a null context, before any window is made.
+            Assert.Null(Program.CreateContext(new string[0]));
+            Assert.Equal("<ConfigurationBuilder><broken", File.ReadAllText(ApplicationFolders.ConfigurationFilePath));
+        }
+    }
+}
