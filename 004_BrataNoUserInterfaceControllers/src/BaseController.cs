@@ -77,12 +77,14 @@ namespace BrataNo.UserInterface.Controllers
 
         protected void InvokeInGuiThread(Action f)
         {
+            // Normal is BeginInvoke's own default priority, named since Mono's WindowsBase implements
+            // only the overload that takes it.
             // Off the dispatcher thread the call is queued with BeginInvoke and returns at once,
             // so the callback runs later and its effects are not visible to the caller yet; on the
             // dispatcher thread it runs inline.
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(f);
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, f);
             }
             else
             {
@@ -94,7 +96,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke((Action)(() => f(arg)));
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => f(arg)));
             }
             else
             {
@@ -110,7 +112,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke((Action)(() => f(arg)), System.Windows.Threading.DispatcherPriority.Send, null);
+                Dispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() => f(arg)));
             }
             else
             {
@@ -122,7 +124,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke((Action)(() => f(arg1, arg2)));
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => f(arg1, arg2)));
             }
             else
             {
@@ -134,7 +136,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke((Action)(() => f(arg1, arg2, arg3)));
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => f(arg1, arg2, arg3)));
             }
             else
             {
@@ -150,7 +152,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(f);
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, f);
             }
             else
             {
@@ -162,7 +164,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke((Action)(() => f(arg)));
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => f(arg)));
             }
             else
             {
@@ -174,7 +176,7 @@ namespace BrataNo.UserInterface.Controllers
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke((Action)(() => f(arg1, arg2)));
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)(() => f(arg1, arg2)));
             }
             else
             {

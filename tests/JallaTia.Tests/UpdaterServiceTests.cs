@@ -212,13 +212,14 @@ namespace JallaTia.Tests
             Assert.True(Channel().KillAllAuthManSvr());
             Assert.True(process.WaitForExit(5000));
         }
+    }
 
-        private class TestService : JallaTiaService
+    /// <summary>The updater service, started through its own OnStart as the SCM starts it.</summary>
+    public class TestService : JallaTiaService
+    {
+        public void Start()
         {
-            public void Start()
-            {
-                OnStart(new string[0]);
-            }
+            OnStart(new string[0]);
         }
     }
 }
