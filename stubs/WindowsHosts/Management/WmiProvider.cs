@@ -68,7 +68,7 @@ namespace System.Management
                     return One(new Dictionary<string, object>
                     {
                         { "UserName", Environment.UserDomainName + "\\" + Environment.UserName },
-                        { "Domain", string.IsNullOrEmpty(domain) ? "WORKGROUP" : domain }
+                        { "Domain", string.IsNullOrEmpty(domain) || domain == "(none)" ? "WORKGROUP" : domain }
                     });
                 case @"root\cimv2:win32_processor":
                     return One(new Dictionary<string, object> { { "ProcessorId", ProcessorId() } });
