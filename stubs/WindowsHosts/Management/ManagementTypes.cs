@@ -185,7 +185,12 @@ namespace System.Management
             ManagementBaseObject inParameters, InvokeMethodOptions options)
         {
             var status = WmiProvider.InvokeClassMethod(m_namespace, ClassName, methodName, inParameters);
-            ThreadPool.QueueUserWorkItem(_ => watcher.RaiseCompleted(status));
+            ThreadPool.QueueUserWorkItem(_ =>
+            {
+                // The provider answers a moment later, as WMI's asynchronous calls do.
+                Thread.Sleep(200);
+                watcher.RaiseCompleted(status);
+            });
         }
     }
 
