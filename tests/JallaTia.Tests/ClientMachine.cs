@@ -109,6 +109,12 @@ namespace JallaTia.Tests
         /// <summary>Builds the context and loads the validation controller.</summary>
         public void Start()
         {
+            // As on the client's own thread, nothing of the test runner's context is captured by
+            // the handlers' awaits: their work reaches this thread only through its Dispatcher.
+            SynchronizationContext.SetSynchronizationContext(null);
+            // The controller binds to the Dispatcher of the thread that makes it, which the client's
+            // thread always has; Mono's WindowsBase binds none unless the thread has one already.
+            Dispatcher.CurrentDispatcher.VerifyAccess();
             Context = Program.CreateContext(Args);
             Controller = new ValidationViewController(Context, Mediator);
             Controller.Refresh();

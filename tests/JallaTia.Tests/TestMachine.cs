@@ -71,6 +71,20 @@ namespace JallaTia.Tests
             return path;
         }
 
+        /// <summary>
+        /// Compiles a small managed program (Mono runs one even without the execute bit, as a
+        /// downloaded installer has none) that records its arguments in path + ".args" and exits with the code.
+        /// </summary>
+        public static string ManagedProgram(string path, int exitCode)
+        {
+            var source = "class P { static int Main(string[] a) { System.IO.File.WriteAllText(@\"" + path +
+                ".args\", string.Join(\"|\", a)); return " + exitCode + "; } }";
+            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                new System.CodeDom.Compiler.CompilerParameters { GenerateExecutable = true, OutputAssembly = path }, source);
+            Assert.Empty(result.Errors);
+            return path;
+        }
+
         /// <summary>Starts a long sleep under another process name.</summary>
         public static Process StartNamedProcess(string name)
         {
