@@ -167,7 +167,6 @@ namespace BrataNo.Core.Services.DataRequestService
                 message = body.ToArray();
             }
 
-            context.Response.AddHeader("Access-Control-Allow-Origin", "*");
             context.Response.StatusCode = (int)HttpStatusCode.OK;
             context.Response.Close();
 

@@ -106,6 +106,29 @@ namespace JallaTia.Tests
 
         public ValidationViewController Controller { get; private set; }
 
+        /// <summary>
+        /// Serves the institution inst-1 from the hub with the given version blocks, downloads (URL path
+        /// to local file) and tokens, and stores its id and base URL as a validation leaves them.
+        /// </summary>
+        public void ServeInstitution(JObject versions, JObject files, JObject tokens = null)
+        {
+            Hub.Data = new JObject { { "institutions", new JObject { { "inst-1", Hub.Url } } }, { "versions", versions },
+                { "files", files }, { "tokens", tokens ?? new JObject() } };
+            using (var elmerix = Registry.LocalMachine.CreateSubKey(TestMachine.ElmerixKey))
+            {
+                elmerix.SetValue("InstitutionId", "inst-1");
+                elmerix.SetValue("BaseUrl", Hub.Url);
+            }
+        }
+
+        /// <summary>A version block whose installer is downloaded from the hub at the given path.</summary>
+        public JObject VersionBlock(string installationType, string minimumVersion, string latestVersion, string download)
+        {
+            return new JObject { { "installation-type", installationType }, { "latest-version", latestVersion },
+                { "minimum-version", minimumVersion },
+                { "download-urls", new JObject { { "x64", Hub.Url + download }, { "x86", Hub.Url + download } } } };
+        }
+
         /// <summary>Builds the context and loads the validation controller.</summary>
         public void Start()
         {

@@ -18,23 +18,12 @@ namespace JallaTia.Tests
             var package = Path.Combine(TestMachine.NewFolder(), "player.msi");
             File.WriteAllText(package, "msi");
             var client = new ClientHarness(new JObject(), attach: false);
-            var hub = client.Hub.Url;
-            client.Hub.Data = JObject.FromObject(new
-            {
-                institutions = new JObject { { "inst-1", hub } },
-                versions = new JObject { { "cloudpaging", new JObject {
-                    { "installation-type", "on-demand" }, { "latest-version", "9.1.0" }, { "minimum-version", "9.0.0" },
-                    { "download-urls", new JObject { { "x64", hub + "downloads/player.msi" }, { "x86", hub + "downloads/player.msi" } } } } } },
-                tokens = new JObject {
+            client.ServeInstitution(
+                new JObject { { "cloudpaging", client.VersionBlock("on-demand", "9.0.0", "9.1.0", "downloads/player.msi") } },
+                new JObject { { "/downloads/player.msi", package } },
+                new JObject {
                     { "/launch/main", new JObject { { "token", "4D41494E" }, { "application-guid", "app-main" } } },
-                    { "/launch/runtime", new JObject { { "token", "444550" }, { "application-guid", "app-runtime" } } } },
-                files = new JObject { { "/downloads/player.msi", package } }
-            });
-            using (var elmerix = Registry.LocalMachine.CreateSubKey(TestMachine.ElmerixKey))
-            {
-                elmerix.SetValue("InstitutionId", "inst-1");
-                elmerix.SetValue("BaseUrl", hub);
-            }
+                    { "/launch/runtime", new JObject { { "token", "444550" }, { "application-guid", "app-runtime" } } } });
             Registry.ClassesRoot.DeleteSubKeyTree(@"Installer\Products\" + PlayerProduct, false);
             if (playerInstalled)
             {

@@ -14,29 +14,14 @@ namespace JallaTia.Tests
         private static ClientHarness Client(string vmwareInstaller, string parallelsPackage)
         {
             var client = new ClientHarness(new JObject(), attach: false);
-            var hub = client.Hub.Url;
-            client.Hub.Data = JObject.FromObject(new
-            {
-                institutions = new JObject { { "inst-1", hub } },
-                versions = new JObject {
-                    { "vmware-view-win", Block(hub + "downloads/vmware-client-installer.exe") },
-                    { "parallels-rdp-win", Block(hub + "downloads/parallels-client.msi") } },
-                files = new JObject { { "/downloads/vmware-client-installer.exe", vmwareInstaller }, { "/downloads/parallels-client.msi", parallelsPackage } }
-            });
-            using (var elmerix = Registry.LocalMachine.CreateSubKey(TestMachine.ElmerixKey))
-            {
-                elmerix.SetValue("InstitutionId", "inst-1");
-                elmerix.SetValue("BaseUrl", hub);
-            }
+            client.ServeInstitution(
+                new JObject {
+                    { "vmware-view-win", client.VersionBlock("on-demand", "8.0.0", "8.6.0", "downloads/vmware-client-installer.exe") },
+                    { "parallels-rdp-win", client.VersionBlock("on-demand", "8.0.0", "8.6.0", "downloads/parallels-client.msi") } },
+                new JObject { { "/downloads/vmware-client-installer.exe", vmwareInstaller }, { "/downloads/parallels-client.msi", parallelsPackage } });
             TestMachine.ResetKey(@"SOFTWARE\Classes\Installer\UpgradeCodes", false);
             TestMachine.ResetKey(UserData + "Components", false);
             return client;
-        }
-
-        private static JObject Block(string download)
-        {
-            return new JObject { { "installation-type", "on-demand" }, { "latest-version", "8.6.0" }, { "minimum-version", "8.0.0" },
-                { "download-urls", new JObject { { "x64", download }, { "x86", download } } } };
         }
 
         /// <summary>Registers a client version as the Windows Installer leaves it.</summary>

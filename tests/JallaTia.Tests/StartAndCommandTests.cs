@@ -20,20 +20,9 @@ namespace JallaTia.Tests
             var package = Path.Combine(TestMachine.NewFolder(), "player.msi");
             File.WriteAllText(package, "msi");
             var client = new ClientHarness(new JObject(), attach: false);
-            var hub = client.Hub.Url;
-            client.Hub.Data = JObject.FromObject(new
-            {
-                institutions = new JObject { { "inst-1", hub } },
-                versions = new JObject { { "cloudpaging", new JObject {
-                    { "installation-type", installationType }, { "latest-version", "9.1.0" }, { "minimum-version", "9.0.0" },
-                    { "download-urls", new JObject { { "x64", hub + "downloads/player.msi" }, { "x86", hub + "downloads/player.msi" } } } } } },
-                files = new JObject { { "/downloads/player.msi", package } }
-            });
-            using (var elmerix = Registry.LocalMachine.CreateSubKey(TestMachine.ElmerixKey))
-            {
-                elmerix.SetValue("InstitutionId", "inst-1");
-                elmerix.SetValue("BaseUrl", hub);
-            }
+            client.ServeInstitution(
+                new JObject { { "cloudpaging", client.VersionBlock(installationType, "9.0.0", "9.1.0", "downloads/player.msi") } },
+                new JObject { { "/downloads/player.msi", package } });
             Registry.ClassesRoot.DeleteSubKeyTree(@"Installer\Products\C7BF6F322E1CB194191A40145D91B17C", false);
             TestMachine.ResetKey(@"SOFTWARE\Endeavors Technologies", false);
             client.Start();

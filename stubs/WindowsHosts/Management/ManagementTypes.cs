@@ -18,7 +18,6 @@ namespace System.Management
     public enum ManagementStatus
     {
         NoError = 0,
-        Failed = -2147217407,
         NotFound = -2147217406,
         InvalidClass = -2147217392,
         CallCanceled = -2147217358
@@ -98,7 +97,7 @@ namespace System.Management
 
         public string Name { get; private set; }
 
-        public object Value { get; set; }
+        public object Value { get; private set; }
     }
 
     public class PropertyDataCollection : IEnumerable
