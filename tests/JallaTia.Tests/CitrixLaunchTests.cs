@@ -11,7 +11,7 @@ namespace JallaTia.Tests
     {
         /// <summary>
         /// Sets up the Citrix receiver (registry and one site) with a SelfService script that writes its
-        /// cache on -init -poll -exit and records any other command line; then validates.
+        /// cache on -init -poll -exit and appends any other command line to a file, one line a start; then validates.
         /// </summary>
         private static ClientHarness ValidatedClient(out string recorded)
         {
@@ -23,7 +23,7 @@ namespace JallaTia.Tests
                 "if [ \"$*\" = \"-init -poll -exit\" ]; then mkdir -p \"" + cache + "\"; cat > \"" + cache + "/site-1_Cache.xml\" <<'XML'\n" +
                 "<resources><resource><FriendlyName>Notepad</FriendlyName>" +
                 "<LaunchCommandLine>-launch -reg \"Software\\Store\\notepad\" -startmenuShortcut</LaunchCommandLine></resource></resources>\nXML\n" +
-                "else printf '%s|' \"$@\" > \"" + recorded + "\"; fi");
+                "else { printf '%s|' \"$@\"; echo; } >> \"" + recorded + "\"; fi");
             using (var dazzle = TestMachine.ResetKey(@"SOFTWARE\Citrix\Dazzle"))
             {
                 dazzle.SetValue("Version", "19.12.0");
@@ -56,7 +56,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C7_LaunchAndQuickLaunchStartSelfServiceWithTheirCommandLines()
+        public void C7_LaunchAndQuickLaunchStartSelfServiceOnceWithTheirCommandLines()
         {
             using (var client = ValidatedClient(out var recorded))
             {
@@ -64,13 +64,14 @@ namespace JallaTia.Tests
                 client.Mediator.LaunchRequestProcessed += (s, e) => processed++;
 
                 client.Post(Citrix("launch"));
-                Assert.True(ClientMachine.PumpUntil(() => processed == 1 && File.Exists(recorded)));
-                Assert.Equal("-launch|-reg|Software\\Store\\notepad|-startmenuShortcut|", File.ReadAllText(recorded));
-
-                File.Delete(recorded);
+                Assert.True(ClientMachine.PumpUntil(() => processed == 1));
                 client.Post(Citrix("qlaunch"));
-                Assert.True(ClientMachine.PumpUntil(() => processed == 2 && File.Exists(recorded)));
-                Assert.Equal("-qlaunch|Notepad|", File.ReadAllText(recorded));
+                Assert.True(ClientMachine.PumpUntil(() => processed == 2));
+                ClientMachine.PumpUntil(() => processed > 2, 3);
+
+                Assert.Equal(2, processed);
+                Assert.Equal(new[] { "-launch|-reg|Software\\Store\\notepad|-startmenuShortcut|", "-qlaunch|Notepad||" },
+                    File.ReadAllLines(recorded));
             }
         }
 

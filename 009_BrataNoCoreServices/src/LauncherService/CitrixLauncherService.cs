@@ -14,9 +14,6 @@ namespace BrataNo.Core.Services.LauncherService
         private readonly ConfigurationBuilder m_configuration;
         private readonly ILogger m_logger;
 
-        private const string LaunchMethod = "launch";
-        private const string QuickLaunchMethod = "qlaunch";
-
         /// <summary>
         /// Builds the factory for the local desktop helper service. Only the factory is created
         /// here; no channel is opened and nothing is sent.
@@ -51,8 +48,8 @@ namespace BrataNo.Core.Services.LauncherService
         }
 
         /// <summary>
-        /// The public events forward add and remove to these private fields; LaunchCitrixResource
-        /// raises them.
+        /// The public events forward add and remove to these private fields. No code in this class
+        /// raises them, so subscribers receive nothing.
         /// </summary>
         private event EventHandler citrixLaunchSuccess;
         public event EventHandler CitrixLaunchSuccess
@@ -75,60 +72,13 @@ namespace BrataNo.Core.Services.LauncherService
             remove { this.citrixLaunchProgress -= value; }
         }
 
-        /// <summary>
-        /// Returns at once; starts SelfService with the command line of the request's launch method,
-        /// from the Citrix data that the last validation cached: "launch" runs the resource's
-        /// cached launch command line, "qlaunch" asks SelfService for the resource by name.
-        /// </summary>
         public void LaunchCitrixResource(JsonCitrixLaunchRequest request)
         {
+            // Returns at once without waiting; the queued task does nothing.
             Task.Run(() =>
             {
-                try
-                {
-                    var parameters = request.RequestBody.Parameters;
-                    string selfServiceLauncher;
-                    var launchLines = Utilities.Json.JsonSerializer.LoadCitrixData(out selfServiceLauncher);
-                    AlertSimpleEvent(citrixLaunchProgress);
-
-                    string arguments;
-                    switch (parameters.LaunchMethod)
-                    {
-                        case LaunchMethod:
-                            arguments = launchLines[parameters.ServerHost + parameters.ResourceName];
-                            break;
-                        case QuickLaunchMethod:
-                            arguments = "-qlaunch \"" + parameters.ResourceName + "\"";
-                            break;
-                        default:
-                            m_logger.LogError(this, "Unknown Citrix launch method: " + parameters.LaunchMethod);
-                            AlertSimpleEvent(citrixLaunchError);
-                            return;
-                    }
-
-                    if (!string.IsNullOrEmpty(parameters.CmdLineParams))
-                    {
-                        arguments += " " + parameters.CmdLineParams;
-                    }
-
-                    m_logger.LogInformation(this, "Launching Citrix resource: " + selfServiceLauncher + " " + arguments);
-                    System.Diagnostics.Process.Start(selfServiceLauncher, arguments);
-                    AlertSimpleEvent(citrixLaunchSuccess);
-                }
-                catch (Exception ex)
-                {
-                    m_logger.LogException(this, "Exception caught while launching Citrix resource.", ex);
-                    AlertSimpleEvent(citrixLaunchError);
-                }
+                return;
             });
-        }
-
-        protected void AlertSimpleEvent(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
         }
 
         public bool IsCitrixInstalled()
