@@ -191,7 +191,6 @@ namespace BrataNo.Core.Services.LauncherService
                 using (WebClient webClient = new WebClient())
                 {
                     Logger.LogInformation(this, "Started downloading instalation Jukebox player's installation... download path is: " + m_downloadPath);
-                    webClient.DownloadFileAsync(new Uri(webDownloadPath), m_downloadPath);
                     if (updating)
                     {
                         webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(StartUpdateLauncher);
@@ -200,6 +199,7 @@ namespace BrataNo.Core.Services.LauncherService
                     {
                         webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(StartInstallLauncher);
                     }
+                    webClient.DownloadFileAsync(new Uri(webDownloadPath), m_downloadPath);
                 }
             }
             catch (Exception ex)
