@@ -103,7 +103,7 @@ namespace JallaTia.Tests
         private static string ParallelsClient(string folder, out string recorded)
         {
             recorded = Path.Combine(folder, "tsclient");
-            var client = TestMachine.Script(folder, "TSClient.exe", "printf '%s|' \"$@\" > \"" + recorded + "\"");
+            var client = TestMachine.Script(folder, "TSClient.exe", "printf '%s|' \"$@\" > \"" + recorded + "\"; sleep 2");
             using (var component = TestMachine.ResetKey(UserData + @"Components\F30ED09C501570841998B621D23FD219"))
             {
                 component.SetValue("9F8E7D6C5B4A39281706F5E4D3C2B1A0", client);
