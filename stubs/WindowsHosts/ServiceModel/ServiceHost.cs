@@ -92,6 +92,8 @@ namespace System.ServiceModel
                 pipe = Listen(pipeName);
                 ThreadPool.QueueUserWorkItem(_ => Serve(contract, connected));
             }
+
+            pipe.Dispose();
         }
 
         private void Serve(Type contract, NamedPipeServerStream pipe)
