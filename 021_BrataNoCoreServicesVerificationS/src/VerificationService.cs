@@ -174,6 +174,10 @@ namespace BrataNo.Core.Services.VerificationService
                 Logger.LogInformation(this, "Building validation URL.");
 
                 Uri uri = BuildValidationUrl(returnUrl);
+                if (uri == null)
+                {
+                    throw new InvalidOperationException("Failed to read base validation location.");
+                }
 
                 Logger.LogInformation(this, "Validation URL built.");
                 Logger.LogInformation(this, "Executing HTTP request.");

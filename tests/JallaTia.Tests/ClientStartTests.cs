@@ -3,6 +3,8 @@ using System.Xml.Linq;
 using BrataNo;
 using BrataNo.Core.CommonTypes.Logger;
 using BrataNo.Core.Configuration.Folders;
+using BrataNo.UserInterface.Controllers.Common;
+using BrataNo.UserInterface.Mediators;
 using Xunit;
 
 namespace JallaTia.Tests
@@ -59,6 +61,35 @@ namespace JallaTia.Tests
             // Main returns 1 on a null context, before any window is made.
             Assert.Null(Program.CreateContext(new string[0]));
             Assert.Equal("<ConfigurationBuilder><broken", File.ReadAllText(ApplicationFolders.ConfigurationFilePath));
+        }
+
+        [Fact]
+        public void C1_AnUnreadableLanguageFileIsKeptAndItsDefaultsAreShown()
+        {
+            ClientMachine.Prepare();
+            Program.CreateContext(new string[0]);
+            var english = Path.Combine(ApplicationFolders.LanguageFolderPath, "English.xml");
+            File.WriteAllText(english, "<LanguageData><CloseButton>Schliessen</broken");
+
+            var context = Program.CreateContext(new string[0]);
+
+            Assert.NotNull(context.Session.Language.CloseButton);
+            Assert.Equal("<LanguageData><CloseButton>Schliessen</broken", File.ReadAllText(english));
+        }
+
+        [Fact]
+        public void C1_TheSplashClosesOnceWhenAskedTwice()
+        {
+            ClientMachine.Prepare();
+            System.Windows.Threading.Dispatcher.CurrentDispatcher.VerifyAccess();
+            var splash = new SplashScreenController(Program.CreateContext(new[] { "elmerixhub://request" }), new Mediator());
+
+            splash.CloseSplashScreen();
+            splash.CloseSplashScreen();
+
+            Assert.True(ClientMachine.PumpUntil(() => !splash.SplashEnabled, 10));
+            // A timer left over from the first call would tick again five seconds later.
+            Assert.False(ClientMachine.PumpUntil(() => false, 6));
         }
     }
 }

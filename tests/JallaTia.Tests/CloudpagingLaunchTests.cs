@@ -85,6 +85,21 @@ namespace JallaTia.Tests
         }
 
         [Fact]
+        public void C5_UpdatesAnOutdatedPlayerThroughTheUpdaterServiceThenLaunches()
+        {
+            using (var client = Client(playerInstalled: true))
+            {
+                AssertLaunched(client);
+                TestMachine.ResetKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\Products\" + PlayerProduct + @"\InstallProperties")
+                    .SetValue("DisplayVersion", "8.0.0");
+                TestMachine.ResetKey(@"SOFTWARE\Classes\Installer\Products\" + PlayerProduct + @"\SourceList").SetValue("PackageName", "player.msi");
+                StreamingPlayer.Reset();
+
+                AssertLaunched(client);
+            }
+        }
+
+        [Fact]
         public void C5_AHubThatRefusesTheTokenEndsInTheLaunchError()
         {
             using (var client = Client(playerInstalled: true))

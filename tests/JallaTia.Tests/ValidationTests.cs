@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using BrataNo;
+using BrataNo.Core.Common.CommonTypes.SessionValidation;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -67,6 +69,23 @@ namespace JallaTia.Tests
 
                 Assert.True(ClientMachine.PumpUntil(() => client.Controller.IsCloseButtonVisible, 60));
                 Assert.Equal(client.Context.Session.Language.ValidationError, client.Controller.ValidationStatusText);
+            }
+        }
+
+        [Fact]
+        public void C4_NoReturnUrlAndNoStoredBaseUrlFailsTheValidation()
+        {
+            using (new ClientHarness(null, attach: false))
+            {
+                var service = Program.CreateContext(new string[0]).Services.VerificationService;
+                SessionValidationEventArgs validated = null;
+                SessionValidationEventArgs failed = null;
+                service.SessionValidated += (s, e) => validated = e;
+                service.SessionValidationError += (s, e) => failed = e;
+
+                Assert.False(service.ValidateSession("session-7", "", null, null));
+                Assert.Null(validated);
+                Assert.Equal("failure", failed.ValidationData.ClientActionResponse.Result);
             }
         }
     }

@@ -24,7 +24,7 @@ namespace JallaTiaUpdaterService.Manager
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Running msiexec...",
                     EventLogEntryType.Information);
 
-                var processInstallerRunner = new Process();
+                using var processInstallerRunner = new Process();
                 processInstallerRunner.StartInfo.FileName = "msiexec.exe";
 
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Running install package : " + installPath,
@@ -51,6 +51,7 @@ namespace JallaTiaUpdaterService.Manager
                     EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE,
                         "msiexec successfully completed installation, but restart is required.",
                         EventLogEntryType.Information);
+                    SetupJukeboxRegistryConfiguration();
                     SetupDefenderExclusionWin10();
                 }
                 else
@@ -77,7 +78,7 @@ namespace JallaTiaUpdaterService.Manager
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Running msiexec...",
                     EventLogEntryType.Information);
 
-                var processInstallerRunner = new Process();
+                using var processInstallerRunner = new Process();
                 processInstallerRunner.StartInfo.FileName = "msiexec.exe";
                 processInstallerRunner.StartInfo.Arguments =
                     "/i \"" + StripQuotes(installPath) + "\" /qn /norestart REINSTALL=ALL REINSTALLMODE=vamus";
@@ -123,7 +124,7 @@ namespace JallaTiaUpdaterService.Manager
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE,
                     "Started uninstalling upgrade app.", EventLogEntryType.Information);
 
-                var processInstallerRunner = new Process();
+                using var processInstallerRunner = new Process();
                 processInstallerRunner.StartInfo.FileName = "msiexec.exe";
                 processInstallerRunner.StartInfo.Arguments =
                     "/x {F1D62F0B-9AD0-4FF7-9511-12BDF5FD7F9D} /qn /norestart";
@@ -186,7 +187,7 @@ namespace JallaTiaUpdaterService.Manager
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Starting process at location: " + installerPath + " with arguments: " + arguments,
                     EventLogEntryType.Information);
 
-                var processInstallerRunner = new Process();
+                using var processInstallerRunner = new Process();
                 processInstallerRunner.StartInfo.FileName = installerPath;
                 processInstallerRunner.StartInfo.Arguments = arguments;
                 processInstallerRunner.StartInfo.UseShellExecute = false;
@@ -219,7 +220,7 @@ namespace JallaTiaUpdaterService.Manager
             {
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Running msiexec...", EventLogEntryType.Information);
 
-                var processInstallerRunner = new Process();
+                using var processInstallerRunner = new Process();
                 processInstallerRunner.StartInfo.FileName = "msiexec.exe";
 
                 EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Running install package : " + installerPath,
@@ -262,12 +263,12 @@ namespace JallaTiaUpdaterService.Manager
             var installPath = "";
             foreach (var keyName in key.GetSubKeyNames())
             {                
-                var subkey = key.OpenSubKey(keyName);
+                using var subkey = key.OpenSubKey(keyName);
                 try
                 {
                     if (subkey.GetValue("DisplayName").ToString() == name)
                     {
-                        installPath = subkey.GetValue("InstallLocation").ToString();
+                        installPath = subkey.GetValue("InstallLocation", "").ToString();
 
                         if (installPath.Equals(""))
                         {
@@ -293,6 +294,7 @@ namespace JallaTiaUpdaterService.Manager
                 }
             }
             key.Close();
+            localKey.Close();
             
             return installPath;
         }
@@ -302,7 +304,7 @@ namespace JallaTiaUpdaterService.Manager
             try
             {
                 var runspaceConfiguration = RunspaceConfiguration.Create();
-                var runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
+                using var runspace = RunspaceFactory.CreateRunspace(runspaceConfiguration);
                 runspace.Open();
 
                 var pipeline = runspace.CreatePipeline();
@@ -354,6 +356,7 @@ namespace JallaTiaUpdaterService.Manager
                 RegistryConstants.StreamingCoreAllowLocalSystemProperty, 0x00000001, RegistryValueKind.DWord);
             RegistryWriter.WriteToRegistry(rootKey, RegistryConstants.StreamingCoreDriverKey, 
                 RegistryConstants.StreamingCorePhysicalLayerModeProperty, 0x00000001, RegistryValueKind.DWord);
+            rootKey.Close();
         }
     }
 }

@@ -48,7 +48,7 @@ namespace JallaTiaUpdaterService.Manager
                                     var displayName = productKey.GetValue("DisplayName", string.Empty) as string;
 
 
-                                    if (contact.Equals("Elmerix") && publisher.Equals("Elmerix") && displayName.Equals("JallaTia"))
+                                    if ("Elmerix".Equals(contact) && "Elmerix".Equals(publisher) && "JallaTia".Equals(displayName))
                                     {
                                         EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE,
                                         "Updating JallaTia uninstall version  : " + version, EventLogEntryType.Information);
@@ -104,6 +104,10 @@ namespace JallaTiaUpdaterService.Manager
                 {
                     jukeboxKey.SetValue(property, value, RegistryValueKind.String);
                     jukeboxKey.Close();
+                }
+                else
+                {
+                    return false;
                 }
                 return true;
             }

@@ -93,6 +93,7 @@ namespace BrataNo.Core.Configuration.Factory
             string localizationFilePathDefaultFormat = null;
             string localizationFileName = null;
             bool isLanguageFileFound = false;
+            bool isLanguageFileUnreadable = false;
 
             localizationFileName = LanguageConfiguration.DEFAULT_LANGUAGE + LanguageConfiguration.DEFAULT_LANGUAGE_FILE_EXTENSION;
             localizationFilePathDefaultFormat = Path.Combine(ApplicationFolders.LanguageFolderPath, localizationFileName);
@@ -116,6 +117,7 @@ namespace BrataNo.Core.Configuration.Factory
                 {
                     logger.LogException(typeof(ConfigurationFactory), "Unable to load language file.", e);
                     m_exceptionQueue.Enqueue(e);
+                    isLanguageFileUnreadable = !(e is FileNotFoundException);
                 }
             }
 
@@ -128,9 +130,12 @@ namespace BrataNo.Core.Configuration.Factory
             languageData.Prepare(logger);
 
             CreateFolder(ApplicationFolders.LanguageFolderPath, logger);
-            // The file is always rewritten, so texts missing from it are filled in on disk with
-            // the defaults.
-            Serialize(localizationFilePath ?? localizationFilePathDefaultFormat, languageData);
+            // A missing file is written and a read file rewritten, so texts missing from it are
+            // filled in on disk with the defaults; a file that exists but cannot be read is kept.
+            if (!isLanguageFileUnreadable)
+            {
+                Serialize(localizationFilePath ?? localizationFilePathDefaultFormat, languageData);
+            }
 
             return languageData;
         }

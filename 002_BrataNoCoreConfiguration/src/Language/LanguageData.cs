@@ -622,8 +622,7 @@ namespace BrataNo.Core.Configuration.Language
             }
             if (GatheringDeviceInfo == null)
             {
-                // Same text as SessionValidated.
-                GatheringDeviceInfo = "Validation complete";
+                GatheringDeviceInfo = "Gathering device information";
             }
             if (PreparingSccmLaunch == null)
             {

@@ -34,7 +34,8 @@ namespace BrataNo.UserInterface.Controllers.Common
         public void CloseSplashScreen()
         {
             // The timer ticks on the dispatcher of the calling thread, so the splash stays up five
-            // seconds after this call.
+            // seconds after the last call; a timer still pending from an earlier call is stopped.
+            m_timer?.Stop();
             m_timer = new DispatcherTimer();
             m_timer.Tick += OnCloseTimer;
             m_timer.Interval = new TimeSpan(0, 0, 5);

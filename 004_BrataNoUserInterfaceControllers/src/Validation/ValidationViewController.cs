@@ -387,16 +387,15 @@ namespace BrataNo.UserInterface.Controllers.Validation
         /// </summary>
         /// <param name="sender">The sender of the event.</param>
         /// <param name="e">The generic event arguments.</param>
-        private void OnLauncherUpdated(object sender, Core.Common.CommonTypes.Launcher.LauncherUpdatedEventArgs e)
+        private async void OnLauncherUpdated(object sender, Core.Common.CommonTypes.Launcher.LauncherUpdatedEventArgs e)
         {
             this.Logger.LogInformation(this, "Launcher successfully updated");
 
             if (!e.ToRestart)
             {
                 this.InvokeInGuiThread(SetLauncherUpdatedState);
-    #pragma warning disable 4014
-                System.Threading.Tasks.Task.Delay(100);
-    #pragma warning restore 4014
+                await System.Threading.Tasks.Task.Delay(100);
+                this.Services.ComService.ExecuteCloudpagingLaunchRequest(m_launchRequest);
             }
             else
             {
@@ -1509,8 +1508,8 @@ namespace BrataNo.UserInterface.Controllers.Validation
                 selfServiceUserName = wi.Name;
 
                 // now gather all instances
-                System.Management.ManagementObjectSearcher mos = new System.Management.ManagementObjectSearcher("Select * from Win32_Process where Name='SelfService.exe'");
-                System.Management.ManagementObjectCollection col = mos.Get();
+                using System.Management.ManagementObjectSearcher mos = new System.Management.ManagementObjectSearcher("Select * from Win32_Process where Name='SelfService.exe'");
+                using System.Management.ManagementObjectCollection col = mos.Get();
 
                 if (col.Count == 0)
                 {
@@ -1521,7 +1520,7 @@ namespace BrataNo.UserInterface.Controllers.Validation
                 {
                     int ProcessId = Convert.ToInt32(mo["ProcessId"]);
 
-                    System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(ProcessId);
+                    using System.Diagnostics.Process p = System.Diagnostics.Process.GetProcessById(ProcessId);
 
                     object[] argList = new object[2];
                     mo.InvokeMethod("GetOwner", argList);
@@ -1615,6 +1614,7 @@ namespace BrataNo.UserInterface.Controllers.Validation
                     bool Error = false;
                     bool saveXMLfileOK = false;
                     string ErrorStr = "";
+                    strXml = "";
 
                     for (int i = 0; i < 20; i++)
                     {
@@ -1685,7 +1685,7 @@ namespace BrataNo.UserInterface.Controllers.Validation
                                 if (name.Length > 0 && CommandLineLaunch.Length > 0)
                                 {
                                     resIDList.Add(name);
-                                    m_citrixCommandLaunchLines.Add(ent.Key + name, CommandLineLaunch);
+                                    m_citrixCommandLaunchLines[ent.Key + name] = CommandLineLaunch;
                                 }
                             }
 
@@ -1826,8 +1826,8 @@ namespace BrataNo.UserInterface.Controllers.Validation
                     string host = uri.Host;
                     if (m_citrixServersWeCareAboutDict.ContainsKey(host) == true)
                     {
-                        DateTime lastRefreshTimeOld = DateTime.Parse(m_citrixServersWeCareAboutDict[host].lastRefreshTime, System.Globalization.CultureInfo.CurrentCulture);
-                        DateTime lastRefreshTimeNew = DateTime.Parse(LastRefreshTime, System.Globalization.CultureInfo.CurrentCulture);
+                        DateTime.TryParse(m_citrixServersWeCareAboutDict[host].lastRefreshTime, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out DateTime lastRefreshTimeOld);
+                        DateTime.TryParse(LastRefreshTime, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out DateTime lastRefreshTimeNew);
 
                         if (lastRefreshTimeNew > lastRefreshTimeOld)
                         {

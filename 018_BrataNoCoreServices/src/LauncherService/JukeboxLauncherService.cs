@@ -284,6 +284,7 @@ namespace BrataNo.Core.Services.LauncherService
                 else if (exitCode == 3010)
                 {
                     Logger.LogInformation(this, "msiexec successfully completed installation, but restart is required.");
+                    SetupJukeboxRegistryConfiguration();
                     AlertLauncherInstalled(false, null, false);
                 }
                 else

@@ -34,7 +34,7 @@ namespace System.Management.Automation.Runspaces
         }
     }
 
-    public sealed class Runspace
+    public sealed class Runspace : IDisposable
     {
         private bool m_open;
 
@@ -46,6 +46,11 @@ namespace System.Management.Automation.Runspaces
         public void Close()
         {
             m_open = false;
+        }
+
+        public void Dispose()
+        {
+            Close();
         }
 
         public Pipeline CreatePipeline()
