@@ -138,7 +138,7 @@ namespace InstallerTools
             {
                 // The old service is stopped and unregistered before files are replaced; if it
                 // does not exist, the exception is swallowed and install continues.
-                ServiceController serv = new ServiceController("JallaTiaService");
+                using ServiceController serv = new ServiceController("JallaTiaService");
                 if (serv.Status != ServiceControllerStatus.Stopped)
                 {
                     serv.Stop();

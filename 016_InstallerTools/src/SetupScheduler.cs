@@ -110,7 +110,7 @@ namespace InstallerTools
         }
         private void AddTask(string task, string taskName)
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = taskScheduler;
             // /f overwrites an existing task with the same name, so a reinstall does not fail.
             process.StartInfo.Arguments = "/create /tn \"" + taskName + "\" /xml \"" + task + "\" /f";
@@ -120,7 +120,7 @@ namespace InstallerTools
         }
         private void RemoveTask(string taskName)
         {
-            Process process = new Process();
+            using Process process = new Process();
             process.StartInfo.FileName = taskScheduler;
             process.StartInfo.Arguments = "/Delete /tn \"" + taskName + "\" /f";
             process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;

@@ -303,7 +303,7 @@ namespace BrataNo.Core.Services
                     processStartInfo.FileName = parallelsLocation;
                     processStartInfo.Arguments = parallelsArguments;                      
                     
-                    Process process = Process.Start(processStartInfo);
+                    using Process process = Process.Start(processStartInfo);
                     process.WaitForInputIdle();
 
                     Thread.Sleep(1000);

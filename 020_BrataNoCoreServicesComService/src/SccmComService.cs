@@ -140,9 +140,8 @@ namespace BrataNo.Core.Services.ComService
                 {
                     if (wmiObject != null)
                     {
-                        // ToString on the indexer result throws NullReferenceException if
-                        // ClientVersion is null. Only ManagementException is caught below.
-                        var version = wmiObject["ClientVersion"].ToString();
+                        // A missing ClientVersion gives null, which the check below skips.
+                        var version = wmiObject["ClientVersion"]?.ToString();
 
                         if (!string.IsNullOrEmpty(version))
                         {
@@ -211,10 +210,9 @@ namespace BrataNo.Core.Services.ComService
                 observer.Completed -= InstallSccmApplicationCompleted;
                 observer.Completed += InstallSccmApplicationCompleted;
 
-                applicationClass.InvokeMethod(observer, "Install", inParams, null);
-
-                // The install timer is armed after InvokeMethod returns. If Install fails
-                // synchronously, the catch reports the error and no timeout fires.
+                // The install timer is armed before InvokeMethod, so a completion that arrives
+                // at once disables it. If Install fails synchronously, the catch disarms it and
+                // reports the error.
                 m_sccm_install_timeout = false;
                 m_sccm_install_timer.Elapsed -= OnSccmTimerEvent;
                 m_sccm_install_timer.Elapsed += new ElapsedEventHandler(OnSccmTimerEvent);
@@ -222,9 +220,12 @@ namespace BrataNo.Core.Services.ComService
                 // error, and the late completion is ignored through m_sccm_install_timeout.
                 m_sccm_install_timer.Interval = 6000;
                 m_sccm_install_timer.Enabled = true;
+
+                applicationClass.InvokeMethod(observer, "Install", inParams, null);
             }
             catch(ManagementException e)
             {
+                m_sccm_install_timer.Enabled = false;
                 Logger.LogException(this, "Exception thrown while installing SCCM application.", e);
                 AlertSccmLaunchError();
             }
@@ -255,7 +256,7 @@ namespace BrataNo.Core.Services.ComService
                 SelectQuery applicationClassQuery = new SelectQuery("CCM_Application", "Id = '" + EscapeWqlValue(m_currentLaunchParameters.ApplicationId) + "'");
                 ManagementObjectSearcher applicationClassSearcher = new ManagementObjectSearcher(managementScope, applicationClassQuery);
 
-                ManagementObjectCollection queryCollection = applicationClassSearcher.Get();
+                using ManagementObjectCollection queryCollection = applicationClassSearcher.Get();
                 foreach (ManagementBaseObject baseObject in queryCollection)
                 {
                     // If EvaluationState is missing or unparsable, the state stays 0 and is
@@ -399,8 +400,7 @@ namespace BrataNo.Core.Services.ComService
                 AlertSccmFoundApplication("SCCM: " + applicationName);
                 lock (m_lock)
                 {
-                    // The lock guards the add. The list itself is handed to subscribers without a
-                    // lock or copy, and later queries Clear it.
+                    // The lock guards the add; subscribers are handed a copy taken under it.
                     m_availableApplications.Add(applicationId);
                 }
             }
@@ -502,9 +502,8 @@ namespace BrataNo.Core.Services.ComService
                 {
                     Logger.LogInformation(this, "Found current application class");
                     string installState = (string)obj.NewObject["InstallState"];
-                    // A null InProgressActions value is stored as-is. The Length check later would
-                    // then throw.
-                    string[] inProgressActions = (string[])obj.NewObject["InProgressActions"];
+                    // WMI gives null when there are no in-progress actions; that is stored as none.
+                    string[] inProgressActions = (string[])obj.NewObject["InProgressActions"] ?? new string[0];
                     Logger.LogInformation(this, "Current application installation status is : " + installState);
 
                     m_currentApplicationStatus = installState;
@@ -612,7 +611,12 @@ namespace BrataNo.Core.Services.ComService
 
             if (availableApplicationsQueriedEvent != null)
             {
-                SccmAvailableAppsEventArgs e = new SccmAvailableAppsEventArgs(availableApplications);
+                // Subscribers get a copy, taken under the lock that guards the adds.
+                SccmAvailableAppsEventArgs e;
+                lock (m_lock)
+                {
+                    e = new SccmAvailableAppsEventArgs(new List<string>(availableApplications));
+                }
                 AvailableApplicationsQueried(this, e);
             }
         }

@@ -19,7 +19,7 @@ namespace JallaTia.Tests
             {
                 File.WriteAllText(Environment.GetEnvironmentVariable("SCCM_CLIENT_FILE"),
                     "<SccmClient ClientVersion=\"5.00.9078.1000\"><CCM_Application Id=\"ScopeId_1/Application_1\" Revision=\"2\" " +
-                    "FullName=\"Editor\" InstallState=\"" + installState + "\" EvaluationState=\"1\" InProgressActions=\"\" /></SccmClient>");
+                    "FullName=\"Editor\" InstallState=\"" + installState + "\" EvaluationState=\"1\" /></SccmClient>");
             }
             client.Start();
             request = ClientHarness.Request("application-launch", "sccm", new JObject {

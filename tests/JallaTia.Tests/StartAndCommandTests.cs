@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Text;
+using BrataNo;
 using BrataNo.Core.Common.Wrapper.DataRequest;
 using BrataNo.Core.CommonTypes.DataRequest;
 using BrataNo.UserInterface.Controllers.Launcher;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
+using Utilities.Http;
 using Xunit;
 
 namespace JallaTia.Tests
@@ -82,6 +86,31 @@ namespace JallaTia.Tests
                 Assert.Null(client.Context.Session.UpgradeResponse);
                 Assert.Equal(client.Context.Session.Language.HubCommunicationError, launcher.LauncherInstallationStatusText);
                 launcher.DetachHandlers();
+            }
+        }
+
+        [Fact]
+        public void C2_ACentralApiFailureWithoutItsDataEndsTheVersioningWithNull()
+        {
+            ClientMachine.Prepare();
+            var context = Program.CreateContext(new string[0]);
+            Registry.LocalMachine.CreateSubKey(TestMachine.ElmerixKey).SetValue("InstitutionId", "inst-1");
+            var port = ClientMachine.FreePort();
+            using (var centralApi = new HttpListener())
+            {
+                centralApi.Prefixes.Add("http://127.0.0.1:" + port + "/");
+                centralApi.Start();
+                centralApi.BeginGetContext(result =>
+                {
+                    var answer = centralApi.EndGetContext(result).Response;
+                    var body = Encoding.UTF8.GetBytes("{\"institution-response\":{\"result\":\"failure\"}}");
+                    answer.OutputStream.Write(body, 0, body.Length);
+                    answer.Close();
+                }, null);
+                var configuration = context.Session.ConfigurationBuilder;
+                configuration.ApplicationConfiguration.GeneralConfiguration.VersioningLocation = "http://127.0.0.1:" + port + "/";
+
+                Assert.Null(new HubHttpClient(configuration, context.Session.Logger).GetVersioningData().Result);
             }
         }
 

@@ -298,8 +298,6 @@ namespace Utilities.Http
             }
 
             JsonMessageResponseBody responseBody = null;
-            // This try does not guard against a null ResponseBody. A null ResponseBody throws
-            // later, when Result is read.
             try
             {
                 responseBody = responseWrapper.Response.ResponseBody;
@@ -307,6 +305,12 @@ namespace Utilities.Http
             catch (Exception ex)
             {
                 Logger.LogError(this, "Exception getting Hub results for the message request: " + ex.Message);
+                return null;
+            }
+
+            if (responseBody == null)
+            {
+                Logger.LogError(this, "Hub returned no response body for the message request.");
                 return null;
             }
 
@@ -490,34 +494,41 @@ namespace Utilities.Http
                 return null;
             }
 
-            //check if message returned failure
-            var result = responseWrapper.Response.InstitutionResponse.Result;
-
-            // An empty result counts as failure. The raw JSON is parsed again with a typed payload
-            // because ResponseData has a different shape on failure (an object holding Code and
-            // Message) than on success (a base64 string).
-            if (string.IsNullOrEmpty(result) || result.Equals(JsonInstitutionInformationResponseConstants.Failure))
+            // A malformed reply, or a failure reply without its response data, ends the lookup
+            // with null, as a reply that could not be parsed does.
+            try
             {
-                // Parsing the raw response again with a typed payload is not guarded by a try, so
-                // an exception here reaches the caller. GetVersioningData does not catch it on the
-                // first lookup or on the retry lookup.
-                var failureResponse = JsonSerializer.DeserializeResponse<JsonInstitutionInformationResponse<JsonInstitutionInformationResponseData>>(Encoding.UTF8.GetBytes(responseWrapper.RawResponse));
+                //check if message returned failure
+                var result = responseWrapper.Response.InstitutionResponse.Result;
 
-                Logger.LogError(this, "Server returned failure message. Code: " + failureResponse.InstitutionResponse.ResponseData.Code + " message: " + failureResponse.InstitutionResponse.ResponseData.Message);
+                // An empty result counts as failure. The raw JSON is parsed again with a typed payload
+                // because ResponseData has a different shape on failure (an object holding Code and
+                // Message) than on success (a base64 string).
+                if (string.IsNullOrEmpty(result) || result.Equals(JsonInstitutionInformationResponseConstants.Failure))
+                {
+                    var failureResponse = JsonSerializer.DeserializeResponse<JsonInstitutionInformationResponse<JsonInstitutionInformationResponseData>>(Encoding.UTF8.GetBytes(responseWrapper.RawResponse));
+
+                    Logger.LogError(this, "Server returned failure message. Code: " + failureResponse.InstitutionResponse.ResponseData.Code + " message: " + failureResponse.InstitutionResponse.ResponseData.Message);
+                    return null;
+                }
+
+                //success
+                var successResponse = JsonSerializer.DeserializeResponse<JsonInstitutionInformationResponse<String>>(Encoding.UTF8.GetBytes(responseWrapper.RawResponse));
+
+                var encryptedResponse = Convert.FromBase64String(successResponse.InstitutionResponse.ResponseData);
+                var decryptedResponse = AesCrypto.AesDecrypt(encryptedResponse, Encoding.UTF8.GetBytes(SeedPassword));
+
+                Logger.LogInformation(this, "Decrypted success response data is: " + Encoding.UTF8.GetString(decryptedResponse));
+                var successResponseData = JsonSerializer.DeserializeResponse<JsonInstitutionInformationResponseData>(decryptedResponse);
+
+                baseUrl = successResponseData.JallaTiaUrl;
+                Logger.LogInformation(this, "Base url accured from the server. Base url: " + baseUrl);
+            }
+            catch (Exception ex)
+            {
+                Logger.LogException(this, "Exception caught while reading the base url response.", ex);
                 return null;
             }
-
-            //success
-            var successResponse = JsonSerializer.DeserializeResponse<JsonInstitutionInformationResponse<String>>(Encoding.UTF8.GetBytes(responseWrapper.RawResponse));
-
-            var encryptedResponse = Convert.FromBase64String(successResponse.InstitutionResponse.ResponseData);
-            var decryptedResponse = AesCrypto.AesDecrypt(encryptedResponse, Encoding.UTF8.GetBytes(SeedPassword));
-
-            Logger.LogInformation(this, "Decrypted success response data is: " + Encoding.UTF8.GetString(decryptedResponse));
-            var successResponseData = JsonSerializer.DeserializeResponse<JsonInstitutionInformationResponseData>(decryptedResponse);
-
-            baseUrl = successResponseData.JallaTiaUrl;
-            Logger.LogInformation(this, "Base url accured from the server. Base url: " + baseUrl);
 
             if (string.IsNullOrEmpty(baseUrl) == false)
             {

@@ -269,7 +269,7 @@ namespace Utilities.MachineInfo
 
             using (var searcher = new ManagementObjectSearcher("SELECT OSArchitecture, Version, ProductType FROM Win32_OperatingSystem"))
             {
-                var coll = searcher.Get();
+                using var coll = searcher.Get();
                 Logger.LogInformation(this, "Returned operating system info...");
                 foreach (var val in coll)
                 {
@@ -356,7 +356,7 @@ namespace Utilities.MachineInfo
             using (var searcher = new ManagementObjectSearcher(
                     "SELECT UserName FROM Win32_ComputerSystem"))
             {
-                var coll = searcher.Get();
+                using var coll = searcher.Get();
                 foreach (var val in coll)
                 {
                     var val2 = val["UserName"];
@@ -381,7 +381,7 @@ namespace Utilities.MachineInfo
             var domain = string.Empty;
             using (var searcher = new ManagementObjectSearcher("SELECT Domain FROM Win32_ComputerSystem"))
             {
-                var coll = searcher.Get();
+                using var coll = searcher.Get();
                 foreach (var val in coll)
                 {
                     var val2 = val["Domain"];
@@ -421,7 +421,7 @@ namespace Utilities.MachineInfo
                     processorIds = string.Empty;
                     using (var searcher = new ManagementObjectSearcher("SELECT ProcessorId FROM Win32_Processor"))
                     {
-                        var coll = searcher.Get();
+                        using var coll = searcher.Get();
                         Logger.LogInformation(this, "Returned processor info...");
                         foreach (var val in coll)
                         {
@@ -456,7 +456,7 @@ namespace Utilities.MachineInfo
                     var query = new ManagementObjectSearcher("SELECT VolumeSerialNumber, Size FROM Win32_LogicalDisk WHERE DriveType = 3");
                     using (ManagementObjectSearcher searcher = query)
                     {
-                        var coll = searcher.Get();
+                        using var coll = searcher.Get();
                         Logger.LogInformation(this, "Returned HDD info...");
                         foreach (var val in coll)
                         {

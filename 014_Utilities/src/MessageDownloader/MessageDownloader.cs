@@ -33,6 +33,7 @@ namespace Utilities.MessageDownloader
             System.Threading.Tasks.Task.Run(async () =>
             {
                 Logger.LogInformation(this, "Executing retrieve message launch request...");
+                bool downloaded = false;
                 try
                 {
                     // A null request or RequestBody causes an exception here, which is reported as
@@ -56,22 +57,28 @@ namespace Utilities.MessageDownloader
                         }
                         
                         Logger.LogInformation(this, "Executed retieve message launch request.");
+                        downloaded = true;
                         AlertMessageDownloadSuccess(launchMessage);
                     }
                 }
                 catch (Exception e)
                 {
                     Logger.LogException(this, "Exception caught while executing retrieve launch request.", e);
-                    AlertSimpeEvent(MessageDownloadError);
+                    // A success subscriber that throws has already had the outcome.
+                    if (!downloaded)
+                    {
+                        AlertSimpeEvent(MessageDownloadError);
+                    }
                 }
             });
         }
 
         protected void AlertMessageDownloadSuccess(String message)
         {
-            if (MessageDownloadSuccess != null)
+            var handler = MessageDownloadSuccess;
+            if (handler != null)
             {
-                MessageDownloadSuccess(this, message);
+                handler(this, message);
             }
         }
 

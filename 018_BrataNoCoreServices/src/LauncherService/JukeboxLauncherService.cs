@@ -213,6 +213,13 @@ namespace BrataNo.Core.Services.LauncherService
         {
             try
             {
+                if (e.Error != null || e.Cancelled)
+                {
+                    Logger.LogError(this, "Jukebox player's installation was not downloaded. " + e.Error?.Message);
+                    AlertLauncherInstallationError();
+                    return;
+                }
+
                 AlertLauncherInstallationProgressChange("Installing Jukebox player.");
 
                 Logger.LogInformation(this, "Started installing Jukebox player...");
@@ -229,6 +236,13 @@ namespace BrataNo.Core.Services.LauncherService
         {
             try
             {
+                if (e.Error != null || e.Cancelled)
+                {
+                    Logger.LogError(this, "Jukebox player's installation was not downloaded. " + e.Error?.Message);
+                    AlertLauncherInstallationError();
+                    return;
+                }
+
                 string msiPackageName = RegistryReader.ReadFromRegistry(@"SOFTWARE\Classes\Installer\Products\C7BF6F322E1CB194191A40145D91B17C\SourceList", "PackageName");
                 if (msiPackageName == null)
                 {

@@ -4,8 +4,9 @@
 // the file that stands for the SCCM client's state (SCCM_CLIENT_FILE, default /var/lib/sccm/client.xml):
 //   <SccmClient ClientVersion="5.00.9078.1000">
 //     <CCM_Application Id="..." Revision="1" FullName="..." InstallState="NotInstalled"
-//                      EvaluationState="1" InProgressActions="" />
+//                      EvaluationState="1" InProgressActions="install" />
 //   </SccmClient>
+// An application with no in-progress actions has no InProgressActions attribute; WMI gives null for it.
 // No file means no SCCM client.
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -102,7 +103,7 @@ namespace System.Management
         private static Dictionary<string, object> ApplicationRow(XElement application)
         {
             var row = application.Attributes().ToDictionary(a => a.Name.LocalName, a => (object)a.Value, StringComparer.OrdinalIgnoreCase);
-            row["InProgressActions"] = ((string)application.Attribute("InProgressActions") ?? "")
+            row["InProgressActions"] = ((string)application.Attribute("InProgressActions"))?
                 .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             return row;
         }

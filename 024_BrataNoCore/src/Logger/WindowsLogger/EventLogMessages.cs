@@ -8,8 +8,7 @@ namespace BrataNo.Core.Logger.WindowsLogger
     {
         private static string DateTimeFormat
         {
-            // Uses a 12-hour clock without AM/PM, so morning and evening times look identical.
-            get { return "yyyy-MMM-dd hh:mm:ss.fff"; }
+            get { return "yyyy-MMM-dd HH:mm:ss.fff"; }
         }
 
         private static string TraceException
