@@ -71,7 +71,7 @@ namespace JallaTia.Tests
         {
             var installDir = TestMachine.NewFolder();
             var tasks = TestMachine.NewFolder();
-            var shipped = Path.Combine(TestMachine.RepositoryRoot, "016_InstallerTools");
+            var shipped = Path.Combine(TestMachine.RepositoryRoot, "InstallerTools");
             File.Copy(Path.Combine(shipped, "S2Updater.xml"), Path.Combine(installDir, "S2Updater.xml"));
             File.Copy(Path.Combine(shipped, "S2Startup.xml"), Path.Combine(installDir, "S2Startup.xml"));
             System.Environment.SetEnvironmentVariable("SCHTASKS_DIR", tasks);
