@@ -15,15 +15,6 @@ namespace BrataNo.Core.Services.LauncherService
 
         #region FIELDS
         /// <summary>
-        /// Backing delegates for the events below; they are only read and replaced through
-        /// Interlocked.CompareExchange in the accessors, and nothing in this class raises them yet.
-        /// </summary>
-        private EventHandler<LauncherInstalledEventArgs> _launcherInstalled;
-        private EventHandler<LauncherInstallationProgressChangeEventArgs> _launcherInstallationProgressChange;
-        private EventHandler<LauncherUpdatedEventArgs> _launcherUpdated;
-        private EventHandler _launcherInstallationError;
-        private EventHandler _launcherInstallingOrUpdating;
-        /// <summary>
         /// These two fields are never assigned; the constructor stores its arguments in the public
         /// properties instead.
         /// </summary>
@@ -41,148 +32,11 @@ namespace BrataNo.Core.Services.LauncherService
         #endregion
 
         #region EVENTS
-        public event EventHandler<LauncherInstalledEventArgs> LauncherInstalled
-        {
-            add
-            {
-                // Lock-free subscribe: snapshot the delegate, build the combined list, and publish
-                // it only if the field still holds the snapshot; otherwise retry with the value
-                // another thread stored, so concurrent subscriptions are never lost.
-                EventHandler<LauncherInstalledEventArgs> handler = _launcherInstalled;
-                EventHandler<LauncherInstalledEventArgs> assumed;
-                do
-                {
-                    assumed = handler;
-                    // CompareExchange returns the field's value before the call; equality with the
-                    // snapshot means the swap happened and the loop ends.
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstalled,
-                        (EventHandler<LauncherInstalledEventArgs>) Delegate.Combine(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-            remove
-            {
-                // Same retry pattern as add; Delegate.Remove leaves the list unchanged when the
-                // handler is not subscribed, and yields null when the last handler is removed.
-                EventHandler<LauncherInstalledEventArgs> handler = _launcherInstalled;
-                EventHandler<LauncherInstalledEventArgs> assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstalled,
-                        (EventHandler<LauncherInstalledEventArgs>) Delegate.Remove(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-        }
-
-        public event EventHandler<LauncherInstallationProgressChangeEventArgs> LauncherInstallationProgressChange
-        {
-            add
-            {
-                // Each event keeps its own backing field and its own compare-and-swap loop, so
-                // subscriptions to different events never contend with each other.
-                EventHandler<LauncherInstallationProgressChangeEventArgs> handler =
-                    _launcherInstallationProgressChange;
-                EventHandler<LauncherInstallationProgressChangeEventArgs> assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstallationProgressChange,
-                        (EventHandler<LauncherInstallationProgressChangeEventArgs>) Delegate.Combine(assumed, value),
-                        assumed);
-                } while (handler != assumed);
-            }
-            remove
-            {
-                EventHandler<LauncherInstallationProgressChangeEventArgs> handler =
-                    _launcherInstallationProgressChange;
-                EventHandler<LauncherInstallationProgressChangeEventArgs> assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstallationProgressChange,
-                        (EventHandler<LauncherInstallationProgressChangeEventArgs>) Delegate.Remove(assumed, value),
-                        assumed);
-                } while (handler != assumed);
-            }
-        }
-
-        public event EventHandler<LauncherUpdatedEventArgs> LauncherUpdated
-        {
-            add
-            {
-                EventHandler<LauncherUpdatedEventArgs> handler = _launcherUpdated;
-                EventHandler<LauncherUpdatedEventArgs> assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherUpdated,
-                        (EventHandler<LauncherUpdatedEventArgs>) Delegate.Combine(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-            remove
-            {
-                EventHandler<LauncherUpdatedEventArgs> handler = _launcherUpdated;
-                EventHandler<LauncherUpdatedEventArgs> assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherUpdated,
-                        (EventHandler<LauncherUpdatedEventArgs>) Delegate.Remove(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-        }
-
-        public event EventHandler LauncherInstallationError
-        {
-            add
-            {
-                EventHandler handler = _launcherInstallationError;
-                EventHandler assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstallationError,
-                        (EventHandler) Delegate.Combine(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-            remove
-            {
-                EventHandler handler = _launcherInstallationError;
-                EventHandler assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstallationError,
-                        (EventHandler) Delegate.Remove(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-        }
-
-        public event EventHandler LauncherInstallingOrUpdating
-        {
-            add
-            {
-                EventHandler handler = _launcherInstallingOrUpdating;
-                EventHandler assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstallingOrUpdating,
-                        (EventHandler) Delegate.Combine(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-            remove
-            {
-                EventHandler handler = _launcherInstallingOrUpdating;
-                EventHandler assumed;
-                do
-                {
-                    assumed = handler;
-                    handler = System.Threading.Interlocked.CompareExchange(ref _launcherInstallingOrUpdating,
-                        (EventHandler) Delegate.Remove(assumed, value), assumed);
-                } while (handler != assumed);
-            }
-        }
+        public event EventHandler<LauncherInstalledEventArgs> LauncherInstalled;
+        public event EventHandler<LauncherInstallationProgressChangeEventArgs> LauncherInstallationProgressChange;
+        public event EventHandler<LauncherUpdatedEventArgs> LauncherUpdated;
+        public event EventHandler LauncherInstallationError;
+        public event EventHandler LauncherInstallingOrUpdating;
         #endregion
 
         #region METHODS
