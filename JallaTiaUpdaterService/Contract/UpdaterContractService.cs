@@ -82,8 +82,7 @@ namespace JallaTiaUpdaterService.Contract
 
         public string GetServiceVersion()
         {
-            string version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            return version;
+            return Assembly.GetExecutingAssembly().GetName().Version.ToString();
         }
 
         public int UninstallUpgradeApp()

@@ -162,9 +162,7 @@ namespace JallaTiaUpdaterService.Manager
             EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Installing VMware client.",
                 EventLogEntryType.Information);
 
-            int result = StartInstallationProcess(installerPath, "/silent /norestart /s /v\" /qn REBOOT=ReallySuppress\"");
-
-            return result;
+            return StartInstallationProcess(installerPath, "/silent /norestart /s /v\" /qn REBOOT=ReallySuppress\"");
         }
 
         /// <summary>
@@ -175,9 +173,7 @@ namespace JallaTiaUpdaterService.Manager
             EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE, "Installing Parallels client.",
                 EventLogEntryType.Information);
 
-            int result = StartMsiInstallationProcess(installerPath);
-
-            return result;
+            return StartMsiInstallationProcess(installerPath);
         }
 
         private int StartInstallationProcess(string installerPath, string arguments)

@@ -342,9 +342,7 @@ namespace Utilities.Http
                 SendTimeout = new TimeSpan(0, 15, 0)
             };
 
-            ChannelFactory<IUpdaterContract> factory = new ChannelFactory<IUpdaterContract>(binding, new EndpointAddress("net.pipe://localhost/Elmerix/JallaTia/JallaTiaService/PipeJallaTiaService"));
-
-            return factory;
+            return new ChannelFactory<IUpdaterContract>(binding, new EndpointAddress("net.pipe://localhost/Elmerix/JallaTia/JallaTiaService/PipeJallaTiaService"));
         }
 
         /// <summary>
@@ -405,7 +403,7 @@ namespace Utilities.Http
         /// same format DownloadTokenFile builds inline, and the hub reads it from the "message"
         /// form field.
         /// </summary>
-        private String PrapareMessageForSending(object message)
+        private String PrepareMessageForSending(object message)
         {
             byte[] rawMessage = JsonSerializer.Serialize(message);
             Logger.LogInformation(this, "Sending request: " + Encoding.UTF8.GetString(rawMessage));
@@ -426,7 +424,7 @@ namespace Utilities.Http
                 Logger.LogInformation(this, "Sending request to Hub : " + url);
 
                 Dictionary<String, String> values = new Dictionary<String, String>();
-                values.Add(Message, PrapareMessageForSending(request));
+                values.Add(Message, PrepareMessageForSending(request));
 
                 FormUrlEncodedContent content = new FormUrlEncodedContent(values);
                 using (HttpResponseMessage httpResponseMessage = await client.PostAsync(url, content))

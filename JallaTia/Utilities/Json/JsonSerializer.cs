@@ -17,14 +17,14 @@ namespace Utilities.Json
         {
             var temp = Path.GetTempPath();
             var citrixCommandLaunchLines = File.ReadAllText(temp + "s2citixdata");
-            var encripted = Convert.FromBase64String(citrixCommandLaunchLines);
-            var decripted = AesCrypto.AesDecrypt(encripted, Encoding.UTF8.GetBytes(SeedPassword));
-            citrixCommandLaunchLines = Encoding.UTF8.GetString(decripted);
+            var encrypted = Convert.FromBase64String(citrixCommandLaunchLines);
+            var decrypted = AesCrypto.AesDecrypt(encrypted, Encoding.UTF8.GetBytes(SeedPassword));
+            citrixCommandLaunchLines = Encoding.UTF8.GetString(decrypted);
             var launchLines = JsonConvert.DeserializeObject<Dictionary<string, string>>(citrixCommandLaunchLines);
             selfServiceLauncher = File.ReadAllText(temp + "s2citrixlauncher");
-            var encriptedLauncher = Convert.FromBase64String(selfServiceLauncher);
-            var decriptedLauncher = AesCrypto.AesDecrypt(encriptedLauncher, Encoding.UTF8.GetBytes(SeedPassword));
-            selfServiceLauncher = Encoding.UTF8.GetString(decriptedLauncher);
+            var encryptedLauncher = Convert.FromBase64String(selfServiceLauncher);
+            var decryptedLauncher = AesCrypto.AesDecrypt(encryptedLauncher, Encoding.UTF8.GetBytes(SeedPassword));
+            selfServiceLauncher = Encoding.UTF8.GetString(decryptedLauncher);
             return launchLines;
         }
 
@@ -33,13 +33,13 @@ namespace Utilities.Json
         {
             var temp = Path.GetTempPath();
             var data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(citrixCommandLaunchLines));
-            var encripted = AesCrypto.AesEncrypt(data, Encoding.UTF8.GetBytes(SeedPassword));
-            var encriptedString = Convert.ToBase64String(encripted);
-            File.WriteAllText(temp + "s2citixdata", encriptedString);
+            var encrypted = AesCrypto.AesEncrypt(data, Encoding.UTF8.GetBytes(SeedPassword));
+            var encryptedString = Convert.ToBase64String(encrypted);
+            File.WriteAllText(temp + "s2citixdata", encryptedString);
             var launcherData = Encoding.UTF8.GetBytes(selfServiceLauncher);
-            var encriptedLauncher = AesCrypto.AesEncrypt(launcherData, Encoding.UTF8.GetBytes(SeedPassword));
-            var encriptedStringLauncher = Convert.ToBase64String(encriptedLauncher);
-            File.WriteAllText(temp + "s2citrixlauncher", encriptedStringLauncher);
+            var encryptedLauncher = AesCrypto.AesEncrypt(launcherData, Encoding.UTF8.GetBytes(SeedPassword));
+            var encryptedStringLauncher = Convert.ToBase64String(encryptedLauncher);
+            File.WriteAllText(temp + "s2citrixlauncher", encryptedStringLauncher);
         }
 
         public static JsonIncomingRequest Deserialize(byte[] message)
@@ -60,44 +60,36 @@ namespace Utilities.Json
                             launchRequestType == JsonLaunchRequestType.LocalInstallerKeyLaunch)
 
                         {
-                            var request = DeserializeLocalLaunchRequest(message);
-                            return request;
+                            return DeserializeLocalLaunchRequest(message);
                         }
                         if (launchRequestType == JsonLaunchRequestType.CitrixLaunch)
                         {
-                            var request = DeserializeCitrixLaunchRequest(message);
-                            return request;
+                            return DeserializeCitrixLaunchRequest(message);
                         }
                         if (launchRequestType == JsonLaunchRequestType.SccmLaunch)
                         {
-                            var request = DeserializeSccmLaunchRequest(message);
-                            return request;
+                            return DeserializeSccmLaunchRequest(message);
                         }
                         else if (launchRequestType == JsonLaunchRequestType.ProtocolLaunch)
                         {
-                            var request = DeserializeResponse<JsonProtocolLaunchRequest>(message);
-                            return request;
+                            return DeserializeResponse<JsonProtocolLaunchRequest>(message);
                         }
                         else if (launchRequestType == JsonLaunchRequestType.ParallelsRdpLaunch)
                         {
-                            var request = DeserializeResponse<JsonParallelsRdpLaunchRequest>(message);
-                            return request;
+                            return DeserializeResponse<JsonParallelsRdpLaunchRequest>(message);
                         }
                         else
                         {
-                            var request = DeserializeLaunchRequest(message);
-                            return request;
+                            return DeserializeLaunchRequest(message);
                         }
                     }
                     if (requestType == JsonRequestType.Validate)
                     {
-                        var request = DeserializeValidateRequest(message);
-                        return request;
+                        return DeserializeValidateRequest(message);
                     }
                     if (requestType == JsonRequestType.RetrieveMessages)
                     {
-                        var request = DeserializeResponse<JsonRetrieveMessageRequest>(message);
-                        return request;
+                        return DeserializeResponse<JsonRetrieveMessageRequest>(message);
                     }
                 }
             }
@@ -114,8 +106,7 @@ namespace Utilities.Json
                 using (var stream = new MemoryStream(data))
                 using (var sr = new StreamReader(stream, Encoding.UTF8))
                 {
-                    var result = Newtonsoft.Json.JsonSerializer.Create().Deserialize(sr, typeof(T)) as T;
-                    return result;
+                    return Newtonsoft.Json.JsonSerializer.Create().Deserialize(sr, typeof(T)) as T;
                 }
             }
             catch (JsonSerializationException)
@@ -147,9 +138,7 @@ namespace Utilities.Json
             using (var stream = new MemoryStream(data))
             using (var sr = new StreamReader(stream, Encoding.UTF8))
             {
-                var result =
-                    Newtonsoft.Json.JsonSerializer.Create().Deserialize(sr, typeof(JsonRequest)) as JsonRequest;
-                return result;
+                return Newtonsoft.Json.JsonSerializer.Create().Deserialize(sr, typeof(JsonRequest)) as JsonRequest;
             }
         }
 
@@ -158,10 +147,8 @@ namespace Utilities.Json
             using (var stream = new MemoryStream(data))
             using (var sr = new StreamReader(stream, Encoding.UTF8))
             {
-                var result =
-                    Newtonsoft.Json.JsonSerializer.Create()
-                        .Deserialize(sr, typeof(JsonValidateRequest)) as JsonValidateRequest;
-                return result;
+                return Newtonsoft.Json.JsonSerializer.Create()
+                    .Deserialize(sr, typeof(JsonValidateRequest)) as JsonValidateRequest;
             }
         }
 
@@ -170,10 +157,8 @@ namespace Utilities.Json
             using (var stream = new MemoryStream(data))
             using (var sr = new StreamReader(stream, Encoding.UTF8))
             {
-                var result =
-                    Newtonsoft.Json.JsonSerializer.Create()
-                        .Deserialize(sr, typeof(JsonVirtualLaunchRequest)) as JsonVirtualLaunchRequest;
-                return result;
+                return Newtonsoft.Json.JsonSerializer.Create()
+                    .Deserialize(sr, typeof(JsonVirtualLaunchRequest)) as JsonVirtualLaunchRequest;
             }
         }
 
@@ -182,10 +167,8 @@ namespace Utilities.Json
             using (var stream = new MemoryStream(data))
             using (var sr = new StreamReader(stream, Encoding.UTF8))
             {
-                var result =
-                    Newtonsoft.Json.JsonSerializer.Create()
-                        .Deserialize(sr, typeof(JsonLocalLaunchRequest)) as JsonLocalLaunchRequest;
-                return result;
+                return Newtonsoft.Json.JsonSerializer.Create()
+                    .Deserialize(sr, typeof(JsonLocalLaunchRequest)) as JsonLocalLaunchRequest;
             }
         }
 
@@ -194,9 +177,7 @@ namespace Utilities.Json
             using (var stream = new MemoryStream(data))
             using (var sr = new StreamReader(stream, Encoding.UTF8))
             {
-                var result =
-                    Newtonsoft.Json.JsonSerializer.Create().Deserialize(sr, typeof(JsonSccmLaunchRequest)) as JsonSccmLaunchRequest;
-                return result;
+                return Newtonsoft.Json.JsonSerializer.Create().Deserialize(sr, typeof(JsonSccmLaunchRequest)) as JsonSccmLaunchRequest;
             }
         }
 
@@ -205,10 +186,8 @@ namespace Utilities.Json
             using (var stream = new MemoryStream(data))
             using (var sr = new StreamReader(stream, Encoding.UTF8))
             {
-                var result =
-                    Newtonsoft.Json.JsonSerializer.Create()
-                        .Deserialize(sr, typeof(JsonCitrixLaunchRequest)) as JsonCitrixLaunchRequest;
-                return result;
+                return Newtonsoft.Json.JsonSerializer.Create()
+                    .Deserialize(sr, typeof(JsonCitrixLaunchRequest)) as JsonCitrixLaunchRequest;
             }
         }
 

@@ -32,7 +32,7 @@ namespace Utilities.LocalApplicationLauncher
                     {
                         if (!ExecuteAppPathLaunch(request.RequestBody.Parameters))
                         {
-                            AlertSimleEvent(ApplicationLaunchError);
+                            AlertSimpleEvent(ApplicationLaunchError);
                             return;
                         }
                     }
@@ -40,7 +40,7 @@ namespace Utilities.LocalApplicationLauncher
                     {
                         if (!ExecuteInstallerKeyLaunch(request.RequestBody.Parameters))
                         {
-                            AlertSimleEvent(ApplicationLaunchError);
+                            AlertSimpleEvent(ApplicationLaunchError);
                             return;
                         }
                     }
@@ -48,13 +48,13 @@ namespace Utilities.LocalApplicationLauncher
                     {
                         ExecuteSimpleLaunch(request.RequestBody.Parameters);
                     }
-                    AlertSimleEvent(ApplicationLaunchSuccess);
+                    AlertSimpleEvent(ApplicationLaunchSuccess);
                     Logger.LogInformation(this, "Executed local launch request.");
                 }
                 catch (Exception e)
                 {
                     Logger.LogException(this, "Exception caught while executiong launch request.", e);
-                    AlertSimleEvent(ApplicationLaunchError);
+                    AlertSimpleEvent(ApplicationLaunchError);
                 }
             });
         }
@@ -163,7 +163,7 @@ namespace Utilities.LocalApplicationLauncher
             return path;
         }
 
-        private void AlertSimleEvent(EventHandler eventHandler)
+        private void AlertSimpleEvent(EventHandler eventHandler)
         {
             if (eventHandler != null)
             {

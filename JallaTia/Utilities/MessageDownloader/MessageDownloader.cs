@@ -42,7 +42,7 @@ namespace Utilities.MessageDownloader
                     if (string.IsNullOrEmpty(response))
                     {
                         Logger.LogError(this, "Failed to retrieve protocol launch message.");
-                        AlertSimpeEvent(MessageDownloadError);
+                        AlertSimpleEvent(MessageDownloadError);
                         return;
                     }
                     else
@@ -67,7 +67,7 @@ namespace Utilities.MessageDownloader
                     // A success subscriber that throws has already had the outcome.
                     if (!downloaded)
                     {
-                        AlertSimpeEvent(MessageDownloadError);
+                        AlertSimpleEvent(MessageDownloadError);
                     }
                 }
             });
@@ -85,7 +85,7 @@ namespace Utilities.MessageDownloader
         /// <summary>
         /// Callers pass the event field, so a handler list that is null at that moment is skipped.
         /// </summary>
-        protected void AlertSimpeEvent(EventHandler handler)
+        protected void AlertSimpleEvent(EventHandler handler)
         {
             if (handler != null)
             {

@@ -18,6 +18,6 @@ namespace BrataNo.Core.Services
         /// Returns a bool and also raises SessionValidated or SessionValidationError; the
         /// application list and Citrix info are sent with the check.
         /// </summary>
-        bool ValidateSession(string sessionId, string returUrl, List<string> sccmAvailableApplications, JsonCitrixInfo jsonCitrixInfo);
+        bool ValidateSession(string sessionId, string returnUrl, List<string> sccmAvailableApplications, JsonCitrixInfo jsonCitrixInfo);
     }
 }

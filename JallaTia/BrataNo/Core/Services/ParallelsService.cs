@@ -336,7 +336,7 @@ namespace BrataNo.Core.Services
         
 
         private ChannelFactory<IUpdaterContract> GetServiceChannelFactory() {
-            ChannelFactory < IUpdaterContract > cf = new ChannelFactory<IUpdaterContract>(new NetNamedPipeBinding()
+            return new ChannelFactory<IUpdaterContract>(new NetNamedPipeBinding()
             {
                 CloseTimeout = new TimeSpan(0,15,0),
                 OpenTimeout = new TimeSpan(0, 15, 0),
@@ -345,7 +345,6 @@ namespace BrataNo.Core.Services
             },
                 new EndpointAddress("net.pipe://localhost/Elmerix/JallaTia/JallaTiaService/PipeJallaTiaService")
                 );
-            return cf;
         }
 
         private ParallelsInstallationStatus CheckParallelsStatus(JsonUpgradeAppData parallelsData)

@@ -33,14 +33,13 @@ namespace BrataNo.Core.Logger.WindowsLogger
         /// </summary>
         public static string GetLoggerExceptionMessage(int logSerial, Exception e, string fileName, string lineNumber)
         {
-            String text = string.Format(LogException,
+            return string.Format(LogException,
                 logSerial.ToString("D8"),
                 e.Message,
                 e.Source,
                 fileName,
                 lineNumber,
                 e.StackTrace);
-            return text;
         }
 
         /// <summary>
@@ -48,7 +47,7 @@ namespace BrataNo.Core.Logger.WindowsLogger
         /// </summary>
         public static string GetTraceExceptionMessage(int traceSerial, Exception ex, string fileName, string lineNumber)
         {
-            String text = string.Format(TraceException,
+            return string.Format(TraceException,
                 traceSerial.ToString("D8"),
                 DateTime.Now.ToString(DateTimeFormat),
                 ex.Message,
@@ -56,7 +55,6 @@ namespace BrataNo.Core.Logger.WindowsLogger
                 fileName,
                 lineNumber,
                 ex.StackTrace);
-            return text;
         }
 
         /// <summary>
@@ -64,11 +62,10 @@ namespace BrataNo.Core.Logger.WindowsLogger
         /// </summary>
         public static string GetExceptionText(Exception e)
         {
-            String excText = string.Format(ExceptionText,
+            return string.Format(ExceptionText,
                 e.Message,
                 e.Source,
                 e.StackTrace);
-            return excText;
         }
 
     }

@@ -6,14 +6,14 @@ namespace BrataNo.Core.Services.ComService
 	/// </summary>
 	internal static class StreamingApplicationState
 	{
-		public const uint Invalid = (uint)0x00;
-		public const uint Registered = (uint)0x01;
-		public const uint Loading = (uint)0x02;
-		public const uint Loaded = (uint)0x04;
-		public const uint Mounting = (uint)0x08;
-		public const uint Mounted = (uint)0x10;
-		public const uint Launching = (uint)0x20;
-		public const uint Running = (uint)0x40;
-		public const uint Error = (uint)0x80000000;
+		public const uint Invalid = 0x00;
+		public const uint Registered = 0x01;
+		public const uint Loading = 0x02;
+		public const uint Loaded = 0x04;
+		public const uint Mounting = 0x08;
+		public const uint Mounted = 0x10;
+		public const uint Launching = 0x20;
+		public const uint Running = 0x40;
+		public const uint Error = 0x80000000;
 	}
 }

@@ -34,9 +34,7 @@ namespace BrataNo.Core.Services.LauncherService
             // helper service must listen on exactly this name.
             var mEndpointAddress = new EndpointAddress("net.pipe://localhost/Elmerix/JallaTia/JallaTiaService/PipeJallaTiaService");
 
-            var mServiceChannelFactory = new ChannelFactory<IUpdaterContract>(mBinding, mEndpointAddress);
-
-            return mServiceChannelFactory;
+            return new ChannelFactory<IUpdaterContract>(mBinding, mEndpointAddress);
         }
 
         public CitrixLauncherService(ConfigurationBuilder configuration, ILogger logger)
@@ -84,8 +82,7 @@ namespace BrataNo.Core.Services.LauncherService
         public bool IsCitrixInstalled()
         {
             // Always reports true.
-            var mCitrixInstalled = true;
-            return mCitrixInstalled;
+            return true;
         }
     }
 }

@@ -427,13 +427,13 @@ namespace BrataNo.Core.Services.LauncherService
 
         private bool IsNewerVersion(string[] minimumVersion, string[] currentVersion)
         {
-            int minLenght = minimumVersion.Length;
-            if (currentVersion.Length < minLenght)
+            int minLength = minimumVersion.Length;
+            if (currentVersion.Length < minLength)
             {
-                minLenght = currentVersion.Length;
+                minLength = currentVersion.Length;
             }
 
-            for (int i = 0; i < minLenght; i++)
+            for (int i = 0; i < minLength; i++)
             {
                 int min = Convert.ToInt32(minimumVersion[i]);
                 int curr = Convert.ToInt32(currentVersion[i]);
@@ -473,8 +473,7 @@ namespace BrataNo.Core.Services.LauncherService
             using (MemoryStream stream = new MemoryStream(byteArray))
             {
                 DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(JsonUpgradeResponse));
-                JsonUpgradeResponse versioningResponse = (JsonUpgradeResponse)json.ReadObject(stream);
-                return versioningResponse;
+                return (JsonUpgradeResponse)json.ReadObject(stream);
             }
         }
 

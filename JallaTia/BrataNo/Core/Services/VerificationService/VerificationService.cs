@@ -259,9 +259,7 @@ namespace BrataNo.Core.Services.VerificationService
                 validationUrl += ValidationLocation;
             }
 
-            Uri uri = new Uri(validationUrl);
-
-            return uri;
+            return new Uri(validationUrl);
         }
         
         /// <summary>

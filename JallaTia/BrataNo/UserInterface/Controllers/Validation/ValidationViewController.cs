@@ -416,7 +416,7 @@ namespace BrataNo.UserInterface.Controllers.Validation
         /// <returns></returns>
         private ChannelFactory<IUpdaterContract> GetServiceChannelFactory()
         {
-            ChannelFactory<IUpdaterContract> cf = new ChannelFactory<IUpdaterContract>(
+            return new ChannelFactory<IUpdaterContract>(
                         new NetNamedPipeBinding
                         {
                             CloseTimeout = new TimeSpan(0, 15, 0),
@@ -425,7 +425,6 @@ namespace BrataNo.UserInterface.Controllers.Validation
                             SendTimeout = new TimeSpan(0, 15, 0)
                         },
                         new System.ServiceModel.EndpointAddress("net.pipe://localhost/Elmerix/JallaTia/JallaTiaService/PipeJallaTiaService"));
-            return cf;
         }
 
         /// <summary>
@@ -1423,16 +1422,16 @@ namespace BrataNo.UserInterface.Controllers.Validation
         /// <returns></returns>
         private bool CitrixClientActive()
         {
-            string isCitirixOff = null;
+            string isCitrixOff = null;
             try
             {
-                isCitirixOff = RegistryReader.ReadFromRegistry(
+                isCitrixOff = RegistryReader.ReadFromRegistry(
                     RegistryConstants.ElmerixRegistryRoot, RegistryConstants.IgnoreCitrix);
 
-                if (!string.IsNullOrEmpty(isCitirixOff))
+                if (!string.IsNullOrEmpty(isCitrixOff))
                 {
-                    isCitirixOff = isCitirixOff.ToLower();
-                    if (isCitirixOff.Equals("1"))
+                    isCitrixOff = isCitrixOff.ToLower();
+                    if (isCitrixOff.Equals("1"))
                     {
                         Logger.LogInformation(this, "Citrix apps validation disabled in registry.");
                         return false;
@@ -2149,8 +2148,8 @@ namespace BrataNo.UserInterface.Controllers.Validation
         {
             int placeToSpare = this.ProgressValue;
             int allowedRange = 100 - placeToSpare;
-            int addToProggress = allowedRange / 3;
-            this.ProgressValue = placeToSpare + addToProggress;
+            int addToProgress = allowedRange / 3;
+            this.ProgressValue = placeToSpare + addToProgress;
             this.ValidationStatusText = this.Session.Language.LaunchingApplication;
         }
 

@@ -194,7 +194,7 @@ namespace BrataNo.Core.Modules.Loggers.WindowsLogger
                 // Lower enum values are more severe; a message passes when its level is at or
                 // below the configured level. Example: with Warning configured, Verbose is
                 // dropped.
-                if ((int)type <= (int)m_logLevel)
+                if (type <= m_logLevel)
                 {
                     switch (type)
                     {
