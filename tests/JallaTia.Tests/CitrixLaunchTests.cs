@@ -6,7 +6,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C7: Citrix launches through SelfService, after a validation that found the receiver.</summary>
+    /// <summary>Citrix launches through SelfService, after a validation that found the receiver.</summary>
     public class CitrixLaunchTests
     {
         /// <summary>
@@ -56,7 +56,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C7_LaunchAndQuickLaunchStartSelfServiceOnceWithTheirCommandLines()
+        public void LaunchAndQuickLaunchStartSelfServiceOnceWithTheirCommandLines()
         {
             using (var client = ValidatedClient(out var recorded))
             {
@@ -76,7 +76,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C7_AnUnknownLaunchMethodEndsInTheLaunchError()
+        public void AnUnknownLaunchMethodEndsInTheLaunchError()
         {
             using (var client = ValidatedClient(out var recorded))
             {

@@ -9,11 +9,11 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C1: the context that the client's start builds.</summary>
+    /// <summary>The context that the client's start builds.</summary>
     public class ClientStartTests
     {
         [Fact]
-        public void C1_WritesDefaultFilesAndHoldsEveryService()
+        public void WritesDefaultFilesAndHoldsEveryService()
         {
             ClientMachine.Prepare();
 
@@ -31,7 +31,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C1_AppliesTheConfiguredLanguageAndLogLevel()
+        public void AppliesTheConfiguredLanguageAndLogLevel()
         {
             ClientMachine.Prepare();
             Program.CreateContext(new string[0]);
@@ -52,7 +52,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C1_ACorruptedConfigurationEndsTheStart()
+        public void ACorruptedConfigurationEndsTheStart()
         {
             ClientMachine.Prepare();
             Directory.CreateDirectory(ApplicationFolders.ConfigurationFolderPath);
@@ -64,7 +64,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C1_AnUnreadableLanguageFileIsKeptAndItsDefaultsAreShown()
+        public void AnUnreadableLanguageFileIsKeptAndItsDefaultsAreShown()
         {
             ClientMachine.Prepare();
             Program.CreateContext(new string[0]);
@@ -78,7 +78,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C1_TheSplashClosesOnceWhenAskedTwice()
+        public void TheSplashClosesOnceWhenAskedTwice()
         {
             ClientMachine.Prepare();
             System.Windows.Threading.Dispatcher.CurrentDispatcher.VerifyAccess();

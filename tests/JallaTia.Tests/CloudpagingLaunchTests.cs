@@ -8,7 +8,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C5: a jukebox launch through the Cloudpaging Player's StreamingCore.</summary>
+    /// <summary>A jukebox launch through the Cloudpaging Player's StreamingCore.</summary>
     public class CloudpagingLaunchTests
     {
         private const string PlayerProduct = "C7BF6F322E1CB194191A40145D91B17C";
@@ -66,7 +66,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C5_LaunchesTheDependencyAndTheApplicationWithThePlayerInstalled()
+        public void LaunchesTheDependencyAndTheApplicationWithThePlayerInstalled()
         {
             using (var client = Client(playerInstalled: true))
             {
@@ -75,7 +75,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C5_InstallsAMissingPlayerThroughTheUpdaterServiceFirst()
+        public void InstallsAMissingPlayerThroughTheUpdaterServiceFirst()
         {
             using (var client = Client(playerInstalled: false))
             {
@@ -85,7 +85,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C5_UpdatesAnOutdatedPlayerThroughTheUpdaterServiceThenLaunches()
+        public void UpdatesAnOutdatedPlayerThroughTheUpdaterServiceThenLaunches()
         {
             using (var client = Client(playerInstalled: true))
             {
@@ -100,7 +100,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C5_AHubThatRefusesTheTokenEndsInTheLaunchError()
+        public void AHubThatRefusesTheTokenEndsInTheLaunchError()
         {
             using (var client = Client(playerInstalled: true))
             {

@@ -23,7 +23,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void I1_RegistersEachEventSourceUnderItsOwnLog()
+        public void RegistersEachEventSourceUnderItsOwnLog()
         {
             var sources = new[,] { { "S2JallaTiaLogger", "S2JallaTia" }, { "S2RequestClientLogger", "S2RequestClient" },
                 { "S2UpdaterLogger", "S2Updater" }, { "S2ServiceLogger", "S2Service" } };
@@ -44,7 +44,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void I2_WritesTheInstitutionIdAndRemovesItOnUninstall()
+        public void WritesTheInstitutionIdAndRemovesItOnUninstall()
         {
             TestMachine.ResetKey(TestMachine.ElmerixKey).Close();
             var writer = Create<RegistryWriter>("/tmp/InstallerTools.dll", "inst-42");
@@ -57,7 +57,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void I2_WritesNothingWithoutTheElmerixKey()
+        public void WritesNothingWithoutTheElmerixKey()
         {
             TestMachine.ResetKey(TestMachine.ElmerixKey, false);
 
@@ -67,7 +67,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void I3_RegistersBothTasksFromTheShippedTemplates()
+        public void RegistersBothTasksFromTheShippedTemplates()
         {
             var installDir = TestMachine.NewFolder();
             var tasks = TestMachine.NewFolder();
@@ -100,7 +100,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void I4_UninstallRemovesTmpFilesAndStopsTheApplications()
+        public void UninstallRemovesTmpFilesAndStopsTheApplications()
         {
             var installDir = TestMachine.NewFolder();
             using (var elmerix = TestMachine.ResetKey(TestMachine.ElmerixKey))
@@ -122,7 +122,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void I4_WithoutInstallDirTheAssemblyFolderIsCleaned()
+        public void WithoutInstallDirTheAssemblyFolderIsCleaned()
         {
             TestMachine.ResetKey(TestMachine.ElmerixKey).Close();
             var assemblyDir = TestMachine.NewFolder();

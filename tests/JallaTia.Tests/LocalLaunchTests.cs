@@ -5,7 +5,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C8: local launches of an executable, an App Paths entry and an installer key's location.</summary>
+    /// <summary>Local launches of an executable, an App Paths entry and an installer key's location.</summary>
     public class LocalLaunchTests
     {
         private const string AppPaths = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\";
@@ -29,7 +29,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C8_LocalStartsTheExecutableWithItsParametersAndWorkingDirectory()
+        public void LocalStartsTheExecutableWithItsParametersAndWorkingDirectory()
         {
             using (var client = new ClientHarness(null))
             {
@@ -43,7 +43,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C8_LocalAppPathFindsTheExecutableThroughAppPaths()
+        public void LocalAppPathFindsTheExecutableThroughAppPaths()
         {
             using (var client = new ClientHarness(null))
             {
@@ -61,7 +61,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C8_LocalInstallerKeyFindsTheExecutableInTheInstallLocation()
+        public void LocalInstallerKeyFindsTheExecutableInTheInstallLocation()
         {
             using (var client = new ClientHarness(null))
             {
@@ -79,7 +79,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C8_AnAppPathsEntryWithoutItsFileEndsInTheLaunchError()
+        public void AnAppPathsEntryWithoutItsFileEndsInTheLaunchError()
         {
             using (var client = new ClientHarness(null))
             {

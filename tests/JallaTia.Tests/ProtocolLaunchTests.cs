@@ -5,7 +5,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C9 and C10: VMware (protocol) and Parallels RDP launches, installing their clients when missing.</summary>
+    /// <summary>VMware (protocol) and Parallels RDP launches, installing their clients when missing.</summary>
     public class ProtocolLaunchTests
     {
         private const string UserData = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Installer\UserData\S-1-5-18\";
@@ -51,7 +51,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C9_OpensTheMessageWithTheVmwareClientInstalled()
+        public void OpensTheMessageWithTheVmwareClientInstalled()
         {
             var folder = TestMachine.NewFolder();
             var opened = Path.Combine(folder, "opened");
@@ -67,7 +67,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C9_InstallsAMissingVmwareClientThroughTheUpdaterServiceFirst()
+        public void InstallsAMissingVmwareClientThroughTheUpdaterServiceFirst()
         {
             var folder = TestMachine.NewFolder();
             var opened = Path.Combine(folder, "opened");
@@ -85,7 +85,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C9_AFailingInstallerEndsInTheLaunchError()
+        public void AFailingInstallerEndsInTheLaunchError()
         {
             var folder = TestMachine.NewFolder();
             var installer = TestMachine.ManagedProgram(Path.Combine(folder, "installer.exe"), 1);
@@ -117,7 +117,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C10_StartsTheInstalledParallelsClientWithTheTsclientParameters()
+        public void StartsTheInstalledParallelsClientWithTheTsclientParameters()
         {
             var folder = TestMachine.NewFolder();
             using (var client = Client(Path.Combine(folder, "none"), Path.Combine(folder, "none")))
@@ -133,7 +133,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C10_InstallsAMissingParallelsClientThroughTheUpdaterServiceFirst()
+        public void InstallsAMissingParallelsClientThroughTheUpdaterServiceFirst()
         {
             var folder = TestMachine.NewFolder();
             var package = Path.Combine(folder, "parallels.msi");
@@ -150,7 +150,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C10_EmptyTsclientParametersEndInTheLaunchError()
+        public void EmptyTsclientParametersEndInTheLaunchError()
         {
             var folder = TestMachine.NewFolder();
             using (var client = Client(Path.Combine(folder, "none"), Path.Combine(folder, "none")))

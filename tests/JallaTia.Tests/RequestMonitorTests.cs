@@ -7,11 +7,11 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C3: the request monitor on the configured host and port.</summary>
+    /// <summary>The request monitor on the configured host and port.</summary>
     public class RequestMonitorTests
     {
         [Fact]
-        public void C3_APostedRequestRaisesItsTypedEventUntilTheControllerIsDisposed()
+        public void APostedRequestRaisesItsTypedEventUntilTheControllerIsDisposed()
         {
             using (var client = new ClientHarness(null, attach: false))
             {

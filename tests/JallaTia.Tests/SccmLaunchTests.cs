@@ -6,7 +6,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C6: an SCCM launch through the SCCM client's CCM_Application.</summary>
+    /// <summary>An SCCM launch through the SCCM client's CCM_Application.</summary>
     public class SccmLaunchTests
     {
         private static ClientHarness Client(string installState, out string marker, out JObject request)
@@ -29,7 +29,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C6_StartsAnInstalledApplication()
+        public void StartsAnInstalledApplication()
         {
             using (var client = Client("Installed", out var marker, out var request))
             {
@@ -43,7 +43,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C6_InstallsAnApplicationThroughTheSccmClientThenStartsIt()
+        public void InstallsAnApplicationThroughTheSccmClientThenStartsIt()
         {
             using (var client = Client("NotInstalled", out var marker, out var request))
             {
@@ -59,7 +59,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C6_WithoutAnSccmClientTheLaunchFails()
+        public void WithoutAnSccmClientTheLaunchFails()
         {
             using (var client = Client(null, out var marker, out var request))
             {

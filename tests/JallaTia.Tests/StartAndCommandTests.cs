@@ -13,7 +13,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C2 and C11-C14: the start-up update check, retrieved and manual requests, the update and window commands.</summary>
+    /// <summary>The start-up update check, retrieved and manual requests, the update and window commands.</summary>
     public class StartAndCommandTests
     {
         private const string StreamingCoreSettings = @"SOFTWARE\Endeavors Technologies\StreamingCore\Settings";
@@ -45,7 +45,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C2_AnOnDemandPlayerLetsTheStartGoOnWithTheVersioningInTheSession()
+        public void AnOnDemandPlayerLetsTheStartGoOnWithTheVersioningInTheSession()
         {
             using (var client = UpdateCheckClient("on-demand", out var launcher))
             {
@@ -57,7 +57,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C2_APreDeployedPlayerIsInstalledFirstUnlessDisabled()
+        public void APreDeployedPlayerIsInstalledFirstUnlessDisabled()
         {
             using (var client = UpdateCheckClient("pre-deploy", out var launcher))
             {
@@ -76,7 +76,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C2_AHubThatDoesNotAnswerStillLetsTheStartGoOn()
+        public void AHubThatDoesNotAnswerStillLetsTheStartGoOn()
         {
             using (var client = UpdateCheckClient("pre-deploy", out var launcher))
             {
@@ -90,7 +90,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C2_ACentralApiFailureWithoutItsDataEndsTheVersioningWithNull()
+        public void ACentralApiFailureWithoutItsDataEndsTheVersioningWithNull()
         {
             ClientMachine.Prepare();
             var context = Program.CreateContext(new string[0]);
@@ -122,7 +122,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C11_ARetrievedMessageIsProcessedAsTheRequestItHolds()
+        public void ARetrievedMessageIsProcessedAsTheRequestItHolds()
         {
             using (var client = new ClientHarness(new JObject()))
             {
@@ -139,7 +139,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C11_AnUnknownMessageIdEndsInTheLaunchError()
+        public void AnUnknownMessageIdEndsInTheLaunchError()
         {
             using (var client = new ClientHarness(new JObject()))
             {
@@ -150,7 +150,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C12_AnotherMessageFormatShowsTheUpdateStateAndUpdateNowStartsTheUpdate()
+        public void AnotherMessageFormatShowsTheUpdateStateAndUpdateNowStartsTheUpdate()
         {
             using (var client = new ClientHarness(null))
             {
@@ -174,7 +174,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C13_AManualRequestFromTheProgramArgumentRaisesItsTypedEvent()
+        public void AManualRequestFromTheProgramArgumentRaisesItsTypedEvent()
         {
             using (var client = new ClientHarness(null, attach: false))
             {
@@ -190,7 +190,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C14_CloseLaterAndRebootRaiseTheirMediatorEvents()
+        public void CloseLaterAndRebootRaiseTheirMediatorEvents()
         {
             using (var client = new ClientHarness(null))
             {

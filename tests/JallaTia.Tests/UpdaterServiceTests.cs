@@ -33,7 +33,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U1_StartsThePipeHostAndStopsIt()
+        public void StartsThePipeHostAndStopsIt()
         {
             Assert.Equal("1.0.0.0", Channel().GetServiceVersion());
 
@@ -44,7 +44,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U1_AddsDefenderExclusionsWhenThePlayerIsInstalled()
+        public void AddsDefenderExclusionsWhenThePlayerIsInstalled()
         {
             TestMachine.ResetKey(System.Management.Automation.Runspaces.Pipeline.PreferencesKey).Close();
             using (var player = TestMachine.ResetKey(TestMachine.UninstallKey + @"\{TEST-PLAYER}"))
@@ -75,7 +75,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U2_InstallsAndUpdatesThePlayerThroughMsiexec()
+        public void InstallsAndUpdatesThePlayerThroughMsiexec()
         {
             TestMachine.ResetKey(@"SOFTWARE\Endeavors Technologies", false);
             var package = Path.Combine(TestMachine.NewFolder(), "player.msi");
@@ -88,7 +88,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U2_AMissingPackageFailsWithMsiexecsCode()
+        public void AMissingPackageFailsWithMsiexecsCode()
         {
             TestMachine.ResetKey(@"SOFTWARE\Endeavors Technologies", false);
             var missing = Path.Combine(TestMachine.NewFolder(), "none.msi");
@@ -100,7 +100,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U3_RunsTheVmwareInstallerAndTheParallelsPackage()
+        public void RunsTheVmwareInstallerAndTheParallelsPackage()
         {
             var folder = TestMachine.NewFolder();
             var installer = TestMachine.Script(folder, "vmware-installer.exe", "echo \"$@\" > \"$0.args\"");
@@ -116,13 +116,13 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U4_UninstallsTheUpgradeApp()
+        public void UninstallsTheUpgradeApp()
         {
             Assert.Equal(0, Channel().UninstallUpgradeApp());
         }
 
         [Fact]
-        public void U5_InstallsAFilePackageAndImportsItsRegistryFile()
+        public void InstallsAFilePackageAndImportsItsRegistryFile()
         {
             var package = TestMachine.NewFolder();
             var target = TestMachine.NewFolder();
@@ -136,7 +136,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U5_ALockedFileIsMovedAsideAndAMissingPackageFails()
+        public void ALockedFileIsMovedAsideAndAMissingPackageFails()
         {
             var package = TestMachine.NewFolder();
             var target = TestMachine.NewFolder();
@@ -155,7 +155,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U6_SavesVersionInstitutionBaseUrlGuidAndCitrixValues()
+        public void SavesVersionInstitutionBaseUrlGuidAndCitrixValues()
         {
             using (var product = TestMachine.ResetKey(TestMachine.UninstallKey + @"\{TEST-JALLATIA}"))
             {
@@ -194,7 +194,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U6_AnEmptyBaseUrlIsSavedEmptyAndCitrixWithoutReceiverFails()
+        public void AnEmptyBaseUrlIsSavedEmptyAndCitrixWithoutReceiverFails()
         {
             var channel = Channel();
             Assert.True(channel.SaveBaseUrl(null));
@@ -205,7 +205,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void U7_KillsEveryAuthManSvr()
+        public void KillsEveryAuthManSvr()
         {
             var process = TestMachine.StartNamedProcess("AuthManSvr");
 

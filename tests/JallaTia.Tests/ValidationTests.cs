@@ -8,7 +8,7 @@ using Xunit;
 
 namespace JallaTia.Tests
 {
-    /// <summary>C4: a validate request, from the portal's post to the validation data on the hub.</summary>
+    /// <summary>A validate request, from the portal's post to the validation data on the hub.</summary>
     public class ValidationTests
     {
         private static JObject Validate(string returnUrl, string baseUrl)
@@ -18,7 +18,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C4_ValidationDataOfThisMachineReachesTheHub()
+        public void ValidationDataOfThisMachineReachesTheHub()
         {
             using (var client = new ClientHarness(null, attach: false))
             {
@@ -48,7 +48,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C4_AReturnUrlWhereNothingListensEndsInTheDataRequestError()
+        public void AReturnUrlWhereNothingListensEndsInTheDataRequestError()
         {
             using (var client = new ClientHarness(null))
             {
@@ -61,7 +61,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C4_AReturnUrlThatIsNoUrlEndsInTheValidationError()
+        public void AReturnUrlThatIsNoUrlEndsInTheValidationError()
         {
             using (var client = new ClientHarness(null))
             {
@@ -73,7 +73,7 @@ namespace JallaTia.Tests
         }
 
         [Fact]
-        public void C4_NoReturnUrlAndNoStoredBaseUrlFailsTheValidation()
+        public void NoReturnUrlAndNoStoredBaseUrlFailsTheValidation()
         {
             using (new ClientHarness(null, attach: false))
             {
