@@ -3,8 +3,8 @@ namespace JallaTiaUpdaterService.RegistryAccess
     public static class RegistryConstants
     {
         public const string ElmerixHubRegistryRoot = @"Software\Elmerix";
-        public const string SVORUO = "SVORUO";
-        public const string SVOROS = "SVOROS";
+        public const string InstitutionOwned = "SVORUO";
+        public const string OnSiteOverride = "SVOROS";
         public const string BaseUrl = "BaseUrl";
         public const string InstitutionId = "InstitutionId";
         public const string InstallDir = "InstallDir";

@@ -227,7 +227,7 @@ namespace Utilities.MachineInfo
             var machineInfo = new JsonDeviceInfo();
 
             var institutionOwned = RegistryReader.ReadFromRegistry(RegistryConstants.ElmerixHubKey,
-                RegistryConstants.SVORUO);
+                RegistryConstants.InstitutionOwned);
             // Any value other than exactly "1", including a missing one, is reported as "0", and
             // the same message is logged in both cases.
             if (institutionOwned == null || !institutionOwned.Equals(TrueStringValue))
@@ -238,7 +238,7 @@ namespace Utilities.MachineInfo
             machineInfo.InstitutionOwned = institutionOwned;
 
             var onSiteOverride = RegistryReader.ReadFromRegistry(RegistryConstants.ElmerixHubKey,
-                RegistryConstants.SVOROS);
+                RegistryConstants.OnSiteOverride);
             if (onSiteOverride == null || !onSiteOverride.Equals(TrueStringValue))
             {
                 Logger.LogInformation(this, "Failed to read OnSiteOverride property from registry. Using default - false.");

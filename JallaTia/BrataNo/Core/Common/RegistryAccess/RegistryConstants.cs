@@ -116,12 +116,12 @@ namespace BrataNo.Core.Common.RegistryAccess
         /// <summary>
         /// Value names kept exactly as they appear in the store; readers match them literally.
         /// </summary>
-        public static string SVORUO
+        public static string InstitutionOwned
         {
             get { return "SVORUO"; }
         }
 
-        public static string SVOROS
+        public static string OnSiteOverride
         {
             get { return "SVOROS"; }
         }
