@@ -26,15 +26,15 @@ namespace BrataNo.Core.Configuration.Factory
         /// </summary>
         private static T LoadConfigFile<T>(string path, ILogger logger, ref string errorMessage) where T : Configurable, new()
         {
-            T assemblyConfiguration = default(T);
+            T configuration = default(T);
             if (File.Exists(path))
             {
                 try
                 {
-                    assemblyConfiguration = Deserialize(path, typeof(T)) as T;
+                    configuration = Deserialize(path, typeof(T)) as T;
                     // If the XML root does not match T the cast gives null and this line throws,
                     // which is reported as a corrupted file.
-                    assemblyConfiguration.Prepare(logger);
+                    configuration.Prepare(logger);
                 }
                 catch (Exception e)
                 {
@@ -49,16 +49,16 @@ namespace BrataNo.Core.Configuration.Factory
                 errorMessage = "BrataNo configuration file " + Path.GetFileName(path) + " is missing. The application will create a default configuration file.";
                 logger.LogError(typeof(ConfigurationFactory), errorMessage);
 
-                assemblyConfiguration = new T();
-                assemblyConfiguration.Prepare(logger);
+                configuration = new T();
+                configuration.Prepare(logger);
 
                 // Always creates the configuration folder even when path points elsewhere; a
                 // failure here is queued and Serialize may then throw to the caller.
                 CreateFolder(ApplicationFolders.ConfigurationFolderPath, logger);
-                Serialize(path, assemblyConfiguration);
+                Serialize(path, configuration);
             }
 
-            return assemblyConfiguration;
+            return configuration;
         }
 
         /// <summary>
@@ -71,14 +71,7 @@ namespace BrataNo.Core.Configuration.Factory
 
             m_exceptionQueue.Clear();
 
-            ConfigurationBuilder assemblySettings = LoadConfigFile<ConfigurationBuilder>(ApplicationFolders.ConfigurationFilePath, logger, ref errorMessage);
-
-            if (assemblySettings == null)
-            {
-                return null;
-            }
-
-            return assemblySettings;
+            return LoadConfigFile<ConfigurationBuilder>(ApplicationFolders.ConfigurationFilePath, logger, ref errorMessage);
         }
 
         /// <summary>

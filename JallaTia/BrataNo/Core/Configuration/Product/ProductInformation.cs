@@ -70,8 +70,8 @@ namespace BrataNo.Core.Configuration.Product
                 Assembly assembly = Assembly.GetEntryAssembly();
                 // Throws if the entry assembly has no file version attribute, or is null when
                 // hosted by unmanaged code.
-                AssemblyFileVersionAttribute serviceAssemblyName = assembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), false)[0] as AssemblyFileVersionAttribute;
-                AssemblyBuildVersion = serviceAssemblyName.Version;
+                AssemblyFileVersionAttribute fileVersionAttribute = assembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), false)[0] as AssemblyFileVersionAttribute;
+                AssemblyBuildVersion = fileVersionAttribute.Version;
 
                 try
                 {
