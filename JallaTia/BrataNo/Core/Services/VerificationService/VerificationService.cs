@@ -149,7 +149,7 @@ namespace BrataNo.Core.Services.VerificationService
 
                 JsonAdditionalInfo jsonAdditionalInfo = new JsonAdditionalInfo();
 
-                jsonAdditionalInfo.JSonCitrixInfo = citrixInfo;
+                jsonAdditionalInfo.JsonCitrixInfo = citrixInfo;
 
                 Logger.LogInformation(this, "Gathering SCCM client information");
 

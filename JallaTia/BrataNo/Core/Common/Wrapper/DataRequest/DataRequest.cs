@@ -664,12 +664,8 @@ namespace BrataNo.Core.Common.Wrapper.DataRequest {
         [DataMember(Name = "local-applications")]
         public JsonLocalApplications LocalApplications { get; set; }
 
-        /// <summary>
-        /// The property name has an irregular capital S (JSonCitrixInfo). The wire key is what
-        /// matters for serialization.
-        /// </summary>
         [DataMember(Name = "citrix-info")]
-        public JsonCitrixInfo JSonCitrixInfo { get; set; }
+        public JsonCitrixInfo JsonCitrixInfo { get; set; }
     }
 
     [DataContract]
