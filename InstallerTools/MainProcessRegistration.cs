@@ -109,8 +109,8 @@ namespace InstallerTools
                     ? RegistryView.Registry64
                     : RegistryView.Registry32;
 
-                using (var registryBase32 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
-                using (var s2 = registryBase32.OpenSubKey(@"Software\Elmerix"))
+                using (var registryBase = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, registryView))
+                using (var s2 = registryBase.OpenSubKey(@"Software\Elmerix"))
                 {
                     if (s2 != null)
                     { 

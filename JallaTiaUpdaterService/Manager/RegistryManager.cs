@@ -19,13 +19,13 @@ namespace JallaTiaUpdaterService.Manager
                 // Therefore, if the current process is 32-bit, need to specify 64-bit view explicitly.
                 var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                     Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey jukeboxKey = localKey.OpenSubKey(@"SOFTWARE\Elmerix", true);
-                if (jukeboxKey != null)
+                RegistryKey elmerixKey = localKey.OpenSubKey(@"SOFTWARE\Elmerix", true);
+                if (elmerixKey != null)
                 {
                     EventLog.WriteEntry(EventLogCommon.S2UPDATER_LOG_SOURCE,
                         "Updating JallaTia version : " + version, EventLogEntryType.Information);
-                    jukeboxKey.SetValue("Version", version, RegistryValueKind.String);
-                    jukeboxKey.Close();
+                    elmerixKey.SetValue("Version", version, RegistryValueKind.String);
+                    elmerixKey.Close();
                 }
 
                 // Need to get ProductCode as there is no Display Name value in the Jukebox Player
@@ -99,11 +99,11 @@ namespace JallaTiaUpdaterService.Manager
                 // Therefore, if the current process is 32-bit, need to specify 64-bit view explicitly.
                 var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                     Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey jukeboxKey = localKey.OpenSubKey(@"SOFTWARE\Elmerix", true);
-                if (jukeboxKey != null)
+                RegistryKey elmerixKey = localKey.OpenSubKey(@"SOFTWARE\Elmerix", true);
+                if (elmerixKey != null)
                 {
-                    jukeboxKey.SetValue(property, value, RegistryValueKind.String);
-                    jukeboxKey.Close();
+                    elmerixKey.SetValue(property, value, RegistryValueKind.String);
+                    elmerixKey.Close();
                 }
                 else
                 {
@@ -127,11 +127,11 @@ namespace JallaTiaUpdaterService.Manager
                     "Saving WindowsId in registry value to: " + value, EventLogEntryType.Information);
                 var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                     Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
-                RegistryKey jukeboxKey = localKey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion", true);
-                if (jukeboxKey != null)
+                RegistryKey currentVersionKey = localKey.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion", true);
+                if (currentVersionKey != null)
                 {
-                    jukeboxKey.SetValue("S2WindowsID", value, RegistryValueKind.String);
-                    jukeboxKey.Close();
+                    currentVersionKey.SetValue("S2WindowsID", value, RegistryValueKind.String);
+                    currentVersionKey.Close();
                 }
                 return true;
             }
@@ -152,11 +152,11 @@ namespace JallaTiaUpdaterService.Manager
                 var localKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                     Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
                 object institutionId = null;
-                RegistryKey jukeboxKey = localKey.OpenSubKey(@"SOFTWARE\Elmerix");
-                if (jukeboxKey != null)
+                RegistryKey elmerixKey = localKey.OpenSubKey(@"SOFTWARE\Elmerix");
+                if (elmerixKey != null)
                 {
-                    institutionId = jukeboxKey.GetValue("InstitutionId");
-                    jukeboxKey.Close();
+                    institutionId = elmerixKey.GetValue("InstitutionId");
+                    elmerixKey.Close();
                 }
                 if (institutionId == null)
                 {
